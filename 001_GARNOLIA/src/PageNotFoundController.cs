@@ -1,0 +1,13 @@
+using System.Web.Mvc;
+
+namespace GARNOLIA
+{
+    [HandleError]
+    public class PageNotFoundController : Controller
+    {
+        public ActionResult Index()
+        {
+            return View();
+        }            
+    }
+}

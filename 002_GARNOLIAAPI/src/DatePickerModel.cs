@@ -1,0 +1,26 @@
+namespace GARNOLIA.API
+{
+    public class DatePickerModel
+    {
+        public string Id
+        {
+            get;
+            set;
+        }
+
+        public string Class
+        {
+            get;
+            set;
+        }
+
+        public bool IsID
+        {
+            get
+            {
+                var has = !string.IsNullOrEmpty(Id);
+                return has;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace GARNOLIA.API
+{
+    public class DisplayCustomAttribute : DisplayNameAttribute
+    {
+        public DisplayCustomAttribute(string recourceKey)
+        {
+            DisplayNameValue = Texts.GetText(recourceKey);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace GARNOLIA.API
+{
+    public class LeftMenuPage : LeftMenuItem
+    {
+        public LeftMenuPage()
+        {
+            Name = string.Empty;
+            Link = string.Empty;
+        }
+
+        public string Name
+        {
+            get;
+            set;
+        }
+    }
+}

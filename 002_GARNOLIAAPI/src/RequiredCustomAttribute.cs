@@ -1,0 +1,26 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace GARNOLIA.API
+{
+    public class RequiredCustomAttribute: ValidationAttribute
+    {
+        private static readonly string _defaultErrorMessage = "Столбец обязателен для заполнения";
+        
+        public override string FormatErrorMessage(string name)
+        {
+            return _defaultErrorMessage;
+        }
+
+        protected override ValidationResult IsValid(object value, ValidationContext validationContext)
+        {
+            var str = value != null ? (string)value : string.Empty;
+            if (string.IsNullOrEmpty(str))
+            {
+                var errorMessage = FormatErrorMessage(validationContext.DisplayName);
+                return new ValidationResult(errorMessage);
+            }
+
+            return ValidationResult.Success;
+        }
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using GARNOLIA.DataBase;
+using System.Web;
+using System.IO;
+
+namespace GARNOLIA.API
+{
+	/// <summary>
+	/// Предоставляет доступ к файлам хранящимся в бд
+	/// <c>SiteImages.CurrentDatabase.DataAdapter.DataBaseName</c> моделей сайту.
+	/// </summary>
+	public class SiteImages
+	{
+		static IDocumentLibraryAccess _CurrentDatabase;
+		/// <summary>
+		/// Возвращает текущую базу изображений <c>Modules.UserDocumentLibrary</c>.
+		/// </summary>
+		public static IDocumentLibraryAccess CurrentDatabase {
+			get {
+				if (_CurrentDatabase == null) {
+					_CurrentDatabase = Modules.UserDocumentLibrary;
+				}
+				return _CurrentDatabase;
+			}
+		}
+
+		/// <summary>
+		/// Проверяет существует ли таблица с изображениями сайту, если нет, то создает ее.
+		/// </summary>
+		public static void CheckTable()
+		{
+			CurrentDatabase.DataAdapter.Lists.CheckList<SiteImagesData>();
+		}
+
+		/// <summary>
+		/// Возвращает массив объектов <c>SiteImagesData</c> с информацией обо всех изображениях в корне сайта.
+		/// </summary>
+		/// <returns>Массив <c>SiteImagesData</c> с информацией обо всех изображениях корня.</returns>
+		public static SiteImagesData[] GetAll ()
+		{
+			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> (), null);
+			return c.Cast<SiteImagesData> ().ToArray ();
+		}
+
+		/// <summary>
+		/// Возвращает массив объектов <c>SiteImagesData</c> с информацией обо всех изображениях в папке <c>rootFolder</c>.
+		/// </summary>
+		/// <returns>Массив <c>SiteImagesData</c> с информацией обо всех изображениях в папке <c>rootFolder</c>.</returns>
+		/// <param name="rootFolder">Папка изображения которой нужно получить.</param>
+		public static SiteImagesData[] GetAll (string rootFolder)
+		{
+			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> ().Where (x => x.Folder == rootFolder));
+			return c.Cast<SiteImagesData> ().ToArray ();
+		}
+
+		/// <summary>
+		/// Проверяет является ли файл допустимым для записи в базу данных.
+		/// </summary>
+		/// <returns><c>true</c>, если файл является допустимым, <c>false</c> в противном случае.</returns>
+		/// <param name="file">Файл для проверки.</param>
+		public static bool IsTrueFileName (HttpPostedFileBase file)
+		{
+			return CurrentDatabase.IsTrueFileName (file);
+		}
+
+		/// <summary>
+		/// Проверяет является ли имя файла допустимым для записи в базу данных.
+		/// </summary>
+		/// <returns><c>true</c>, если имя файла является допустимым, <c>false</c> в противном случае.</returns>
+		/// <param name="fileName">Имя файла для проверки.</param>
+		public static bool IsTrueFileName (string fileName)
+		{
+			return CurrentDatabase.IsTrueFileName (fileName);
+		}
+
+		/// <summary>
+		/// Проверяет существует ли файл в базе данных.
+		/// </summary>
+		/// <returns><c>true</c>, если файл уже существует в базе данных, <c>false</c> в противном случае.</returns>
+		/// <param name="file">Файл для проверки.</param>
+		/// <param name="rootFolder">Папка.</param>
+		public static bool Contains (HttpPostedFileBase file, string rootFolder)
+		{
+			return CurrentDatabase.FileExists<SiteImagesData> (file, rootFolder);
+		}
+			
+		/// <summary>
+		/// Проверяет существует ли файл в базе данных.
+		/// </summary>
+		/// <returns><c>true</c>, если файл уже существует в базе данных, <c>false</c> в противном случае.</returns>
+		/// <param name="name">Имя файла (включая разширение - "test.png").</param>
+		/// <param name="rootFolder">Папка.</param>
+		public static bool Contains (string name, string rootFolder)
+		{
+			return CurrentDatabase.FileExists<SiteImagesData> (name, rootFolder);
+		}
+
+		/// <summary>
+		/// Получает папки в папке rootFolder.
+		/// </summary>
+		/// <returns>Массив папок.</returns>
+		/// <param name="rootFolder">Папка в которой нужно получить папки.</param>
+		public static SiteImagesData[] GetFolders (string rootFolder)
+		{
+			AllDataItemsCollection<SiteImagesData> items = CurrentDatabase.DataAdapter.AllData.GetFoldersInFolder<SiteImagesData> (rootFolder);
+			return items.Cast<SiteImagesData> ().ToArray ();
+		}
+		
+		/// <summary>
+		/// Получает информацию о файле с именем <c>name</c>.
+		/// </summary>
+		/// <returns>Объект <c>SiteImagesData</c> с информацией о файле.</returns>
+		/// <param name="name">
+		/// Имя файла (включая разширение - "test.png").
+		/// </param>
+		public static SiteImagesData Get (string name)
+		{
+			AllDataItemsCollection<SiteImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> ().Where (x => x.Name == name));
+			if (items.Count > 0) {
+				return items [0];
+			} else {
+				throw new Exception (string.Format ("Image '{0} not fount.", name));
+			}
+		}
+
+		/// <summary>
+		/// Получает информацию о всех файлах корневой папки сайта согласно данным <c>getData</c>.
+		/// </summary>
+		/// <returns>Массив файлов.</returns>
+		/// <param name="getData">Данные запроса.</param>
+		public static SiteImagesData[] Get(GetListItemsData getData)
+		{
+			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData>(new SQLinq.SQLinq<SiteImagesData>(), getData);
+			return c.Cast<SiteImagesData>().ToArray();
+		}
+		
+		/// <summary>
+		/// Получает информацию о всех файлах папки <c>rootFolder</c> согласно данным <c>getData</c>.
+		/// </summary>
+		/// <returns>Массив файлов.</returns>
+		/// <param name="getData">Данные запроса.</param>
+		/// <param name="rootFolder">Папа файлы которой нужно получить.</param>
+		public static SiteImagesData[] Get(GetListItemsData getData, string rootFolder)
+		{
+			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData>(new SQLinq.SQLinq<SiteImagesData>().Where(x => x.Folder == rootFolder), getData);
+			return c.Cast<SiteImagesData>().ToArray();
+		}
+
+		/// <summary>
+		/// Сохраняет файл в базе данных.
+		/// </summary>
+		/// <returns>Id файла в базе данных.</returns>
+		/// <param name="file">Файл.</param>
+		/// <param name="rootFolder">Папка в базе данных в которую нужно записать файл.</param>
+		public static long Save (HttpPostedFileBase file, string rootFolder)
+		{
+			return CurrentDatabase.SaveFile<SiteImagesData> (file, CurrentDatabase.DataAdapter.DataBaseName, rootFolder);
+		}
+
+		/// <summary>
+		/// Сохраняет файл в базе данных.
+		/// </summary>
+		/// <returns>Id файла в базе данных.</returns>
+		/// <param name="file">Файл.</param>
+		/// <param name="fileName">Имя файла.</param>
+		/// <param name="rootFolder">Папка в базе данных в которую нужно записать файл.</param>
+		public static long Save (Stream file, string fileName, string rootFolder)
+		{
+			return CurrentDatabase.SaveFile<SiteImagesData> (file, fileName, CurrentDatabase.DataAdapter.DataBaseName, rootFolder);
+		}
+
+		/// <summary>
+		/// Удаляет файл с указанным Id.
+		/// </summary>
+		/// <param name="id">Id файла который нужно удалить.</param>
+		public static void Delete (long id)
+		{
+			CurrentDatabase.DeleteFile<SiteImagesData> (id);
+		}
+	}
+}

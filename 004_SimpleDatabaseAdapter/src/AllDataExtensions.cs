@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using SQLinq;
+
+using System.Data.SqlClient;
+using System.Web;
+
+namespace SimpleDatabaseAdapter
+{
+    internal static class AllDataExtensions
+    {
+        internal static SqlParameter[] GetSQLParametrs(this SQLinqResult result)
+        {
+            List<SqlParameter> parameters = new List<SqlParameter>();
+
+            foreach (var p in result.Parameters)
+            {
+                string value = GetEncodeValue(p.Value);
+                parameters.Add(new SqlParameter(p.Key, value));
+            }
+
+            return parameters.ToArray();
+        }
+
+        private static string GetEncodeValue(object value)
+        {
+            if (value != null)
+            {
+                return GetEncodeValue(value.ToString());
+            }
+
+            return string.Empty;
+        }
+
+        private static string GetEncodeValue(string value)
+        {
+            value = HttpUtility.HtmlEncode(value);
+            return value;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Data;
+
+namespace SimpleDatabaseAdapter
+{
+    /// <summary>
+    /// Вспомогательные методы для работы с таблицей данных
+    /// </summary>
+    internal static class DataTableUtils
+    {
+        /// <summary>
+        /// Получает значение из ячейки таблицы/метод
+        /// </summary>
+        /// <param name="cell">ячейка/метод</param>
+        /// <returns>Значение данных/метод</returns>
+        internal static string GetFieldValue(object cell)
+        {
+            if (cell != null)
+            {
+                return cell.ToString();
+            }
+
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Получает значение из ячейки таблицы/метод
+        /// </summary>
+        /// <param name="cell">ячейка/метод</param>
+        /// <returns>Значение данных/метод</returns>
+        internal static bool TryGetFieldValueInt(object cell, out int dataInt)
+        {
+            string fieldValue = GetFieldValue(cell);
+            bool tryParse = int.TryParse(fieldValue, out dataInt);
+            return tryParse;
+        }
+
+        /// <summary>
+        /// Получает значение из ячейки таблицы/метод
+        /// </summary>
+        /// <param name="cell">ячейка/метод</param>
+        /// <returns>Значение данных/метод</returns>
+        internal static bool TryGetFieldValueLong(object cell, out long dataLong)
+        {
+            string fieldValue = GetFieldValue(cell);
+            bool tryParse = long.TryParse(fieldValue, out dataLong);
+            return tryParse;
+        }
+
+        /// <summary>
+        /// Получает значение из ячейки таблицы/метод
+        /// </summary>
+        /// <param name="cell">ячейка/метод</param>
+        /// <returns>Значение данных/метод</returns>
+        internal static bool TryGetFieldValueDateTime(object cell, out DateTime dataDateTime)
+        {
+            string fieldValue = GetFieldValue(cell);
+            bool tryParse = DateTime.TryParse(fieldValue, out dataDateTime);
+            return tryParse;
+        }
+
+        /// <summary>
+        /// Получает значение из ячейки таблицы/метод
+        /// </summary>
+        /// <param name="cell">ячейка/метод</param>
+        /// <returns>Значение данных/метод</returns>
+        internal static bool TryGetFieldValueBool(object cell, out bool dataBool)
+        {
+            string fieldValue = GetFieldValue(cell);
+            bool tryParse = bool.TryParse(fieldValue, out dataBool);
+            return tryParse;
+        }
+
+        /// <summary>
+        /// Копирует строки из одной таблицы в другую
+        /// </summary>
+        /// <param name="source">Таблица - источник</param>
+        /// <param name="dest">Таблица - назначение</param>
+        internal static void CopyRows(DataTable source, DataTable dest)
+        {
+            foreach (DataRow row in source.Rows)
+            {
+                dest.ImportRow(row);
+            }
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+
+namespace SimpleDatabaseAdapter
+{
+    /// <summary>
+    /// Тип колонки
+    /// </summary>
+    public enum SQLColumnType
+    {
+        /// <summary>
+        /// Строка
+        /// </summary>
+        String,
+
+        /// <summary>
+        /// Длинный текст
+        /// </summary>
+        Text,
+
+        /// <summary>
+        /// Целоачисленный тип
+        /// </summary>
+        Int,
+
+        /// <summary>
+        /// С плавающей точкой
+        /// </summary>
+        Float,
+
+        /// <summary>
+        /// Логический тип
+        /// </summary>
+        Bool,
+
+        /// <summary>
+        /// Дата
+        /// </summary>
+        DateTime
+    }
+
+    public enum SQLQueryCondition
+    {
+        And,
+        Or
+    }
+
+    /// <summary>
+    /// Состояние данных в спиках
+    /// </summary>
+    public enum ItemsState
+    {
+        /// <summary>
+        /// Удаленные
+        /// </summary>
+        Deleted,
+
+        /// <summary>
+        /// Неудаленные
+        /// </summary>
+        NotDeleted,
+
+        /// <summary>
+        /// Все
+        /// </summary>
+        All,
+    }
+}

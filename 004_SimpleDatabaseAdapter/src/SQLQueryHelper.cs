@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SimpleDatabaseAdapter
+{
+    internal class SQLQueryHelper
+    {
+        /// <summary>
+        /// Получить имя колонки в формате SQL [имя_колонки]
+        /// </summary>
+        /// <param name="column">Имя колонки</param>
+        /// <returns></returns>
+        internal static string GetTrueColumnName(string column)
+        {
+            column = GetClearColumn(column);
+            column = string.Format(SQLQueryPatterns.COLUMN_PATTERN, column.Replace("]", "]]"));
+
+            return column;
+        }
+
+        /// <summary>
+        /// Получить имена колонок в формате SQL [имя_колонки]
+        /// </summary>
+        /// <param name="columns">Колонки</param>
+        /// <returns></returns>
+        internal static string[] GetTrueColumnsNames(string[] columns)
+        {
+            columns = columns.Select(x => GetTrueColumnName(x)).ToArray();
+            return columns;
+        }
+
+        /// <summary>
+        /// Получить SQL запрос реальной колонки
+        /// </summary>
+        /// <param name="column"></param>
+        /// <returns></returns>
+        internal static string GetClearColumn(string column)
+        {
+            column = column.Trim().Trim('[', ']');
+            return column;
+        }
+
+        /// <summary>
+        /// Получить SQL запрос сортировки
+        /// </summary>
+        /// <param name="orderBy"></param>
+        /// <returns></returns>
+        internal static string GetOrderBySQL(List<SQLQueryOrderByItem> orderBy)
+        {
+            string orderByStr = string.Join(", ", orderBy);
+            return orderByStr;
+        }
+
+        /// <summary>
+        /// Получить SQL запрос where
+        /// </summary>
+        /// <param name="items"></param>
+        /// <returns></returns>
+        internal static string GetWhereSQL(List<SQLQueryWhereElement> items)
+        {
+            List<string> whereItems = new List<string>();
+            string childrenStr;
+            foreach (SQLQueryWhereElement child in items)
+            {
+                if (child is SQLQueryWhereItem)
+                {
+                    whereItems.Add(child.ToSQL());
+                }
+                else if (child is SQLQueryWhereItemString)
+                {
+                    whereItems.Add(child.ToSQL());
+                }
+                else if (child is SQLQueryWhereCondition)
+                {
+                    whereItems.Add(child.ToSQL());
+                }
+                else if (child is SQLQueryWhereItems)
+                {
+                    childrenStr = GetWhereSQL(((SQLQueryWhereItems)child).Items);
+                    whereItems.Add(string.Format("({0})", childrenStr));
+                }
+            }
+
+            string str = string.Join(" ", whereItems);
+            return str;
+        }
+
+        internal static string GetTableName(string table)
+        {
+            string blockTable = table.Trim();
+
+            if (blockTable.Contains(" "))
+            {
+                blockTable = blockTable.Substring(0, blockTable.IndexOf(" "));
+            }
+
+            if (blockTable.Contains("."))
+            {
+                blockTable = blockTable.Substring(blockTable.IndexOf(".") + 1, blockTable.Length - (blockTable.IndexOf(".") + 1));
+            }
+
+            blockTable = blockTable.Trim('[', ']');
+
+            return blockTable;
+        }
+
+        internal static string GetColumnName(string column)
+        {
+            string setClause = column.Trim();
+            setClause = setClause.Trim('[', ']');
+            return setClause;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+
+namespace SimpleDatabaseAdapter
+{
+    /// <summary>
+    /// Парсер, делающий SQL из удобного sqlWhere
+    /// </summary>
+    public class SQLQueryParser
+    {
+        public static List<SQLQueryWhereElement> GetSQLQueryWhere(string queryWhereXML)
+        {
+            List<SQLQueryWhereElement> items = ParseSQLQueryWhere(queryWhereXML);
+            return items;
+        }
+
+        /// <summary>
+        /// Получить элементы query where из XML строки
+        /// </summary>
+        /// <param name="queryWhereXML"></param>
+        /// <returns></returns>
+        public static List<SQLQueryWhereElement> ParseSQLQueryWhere(string queryWhereXML)
+        {
+            XmlDocument queryWhereDoc = new XmlDocument();
+            queryWhereDoc.XmlResolver = null;
+            queryWhereDoc.LoadXml(queryWhereXML);
+            List<SQLQueryWhereElement> items = GetSQLQueryItems(queryWhereDoc.FirstChild);
+            return items;
+        }
+
+        /// <summary>
+        /// Получить SQL колонки query
+        /// </summary>
+        /// <param name="columnsStr"></param>
+        /// <returns></returns>
+        public static List<SQLQueryOrderByItem> ParseSQLQueryColumns(string columnsStr)
+        {
+            string[] columns = columnsStr.Split(new[] { ',' });
+            List<SQLQueryOrderByItem> sqlColumns = columns.Select(x => new SQLQueryOrderByItem(x.Trim())).ToList();
+            return sqlColumns;
+        }
+
+        /// <summary>
+        /// Получить элемент select
+        /// </summary>
+        /// <param name="node"></param>
+        /// <returns></returns>
+        public static List<SQLQueryWhereElement> GetSQLQueryItems(XmlNode node)
+        {
+            List<SQLQueryWhereElement> items = new List<SQLQueryWhereElement>();
+            SQLQueryWhereItem item;
+            SQLQueryWhereCondition condition;
+            SQLQueryWhereItems subItems;
+
+            foreach (XmlElement children in node.ChildNodes)
+            {
+                if (children.Name.Equals("item", StringComparison.OrdinalIgnoreCase))
+                {
+                    item = GetSQLQueryWhereItem(children);
+                    items.Add(item);
+                }
+                else if (children.Name.Equals("condition", StringComparison.OrdinalIgnoreCase))
+                {
+                    condition = GetSQLQueryWhereCondition(children);
+                    items.Add(condition);
+                }
+                else if (children.Name.Equals("items", StringComparison.OrdinalIgnoreCase))
+                {
+                    subItems = new SQLQueryWhereItems();
+                    subItems.Items = GetSQLQueryItems(children);
+                    items.Add(subItems);
+                }
+            }
+
+            return items;
+        }
+
+        private static SQLQueryWhereItem GetSQLQueryWhereItem(XmlElement children)
+        {
+            SQLQueryWhereItem item = new SQLQueryWhereItem
+            {
+                Type = SQLColumnType.String
+            };
+
+
+            foreach (XmlElement xmlElement in children.ChildNodes)
+            {
+                if (xmlElement.Name.Equals("column", StringComparison.OrdinalIgnoreCase))
+                {
+                    item.Column = xmlElement.InnerText;
+                }
+                else if (xmlElement.Name.Equals("compare", StringComparison.OrdinalIgnoreCase))
+                {
+                    item.Compare = xmlElement.InnerText;
+                }
+                else if (xmlElement.Name.Equals("value", StringComparison.OrdinalIgnoreCase))
+                {
+                    item.Value = xmlElement.InnerText;
+                }
+            }
+
+            return item;
+        }
+
+        private static SQLQueryWhereCondition GetSQLQueryWhereCondition(XmlElement node)
+        {
+            SQLQueryWhereCondition condition;
+            SQLQueryCondition conditionType;
+            string conditionTypeStr = node.GetAttribute("type");
+
+            if (Enum.TryParse(conditionTypeStr, out conditionType))
+            {
+                condition = new SQLQueryWhereCondition(conditionType);
+            }
+            else
+            {
+                condition = new SQLQueryWhereCondition(SQLQueryCondition.And);
+            }
+
+            return condition;
+        }
+    }
+}

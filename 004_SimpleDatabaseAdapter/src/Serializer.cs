@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace SimpleDatabaseAdapter
+{
+    using System.Xml;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Сериализатор
+    /// </summary>
+    class Serializer
+    {
+        /// <summary>
+        /// Сохраняет объект в файл
+        /// </summary>
+        /// <param name="obj">Объект для сериализации</param>
+        /// <param name="file">Файл, куда сохранять</param>
+        internal static void SaveObject(object obj, string file)
+        {
+            string xml = GetXML(obj).Trim();
+            File.WriteAllText(file, xml, Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// Получает xml для объекта
+        /// </summary>
+        /// <param name="obj">Объект для сериализации</param>
+        /// <returns>Xml в виде строки</returns>
+        internal static string GetXML(object obj)
+        {
+            Type type = obj.GetType();
+            XmlSerializer xmlSer = new XmlSerializer(type);
+            using (MemoryStream s = new MemoryStream())
+            {
+                xmlSer.Serialize(s, obj);
+                s.Position = 0;
+                StreamReader sR = new StreamReader(s);
+                string xml = sR.ReadToEnd();
+
+                return xml;
+            }
+        }
+
+        /// <summary>
+        /// Получает xml для объекта, без неймспейсов
+        /// </summary>
+        /// <param name="obj">Объект для сериализации</param>
+        /// <returns>Xml в виде строки</returns>
+        internal static string GetXMLClear(object obj)
+        {
+            string query = GetXML(obj).Trim();
+
+            string nameSpaceEndPattern = "\r\n";
+            if (query.Contains(nameSpaceEndPattern))
+            {
+                query = query.Substring(query.IndexOf(nameSpaceEndPattern) + nameSpaceEndPattern.Length).Trim();
+            }
+
+            string patternStart = "<";
+            string patternEnd = ">";
+            string patternSpace = " ";
+            if (query.StartsWith(patternStart) && query.Contains(patternEnd) && query.Contains(patternSpace) && query.IndexOf(patternSpace) < query.IndexOf(patternEnd))
+            {
+                query = query.Remove(query.IndexOf(patternSpace), query.IndexOf(patternEnd) - query.IndexOf(patternSpace));
+            }
+
+            return query;
+        }
+
+        /// <summary>
+        /// Считывает объект из файла
+        /// </summary>
+        /// <param name="file">Файл из которого считывать</param>
+        /// <param name="type">Тип считываемого объекта</param>
+        /// <returns>Считанный объект</returns>
+        internal static object ReadObject(string file, Type type)
+        {
+            string xmlString = File.ReadAllText(file);
+            object obj = GetObject(xmlString, type);
+            return obj;
+        }
+
+        /// <summary>
+        /// Получает объект по строке xml
+        /// </summary>
+        /// <param name="xml">Строка xml</param>
+        /// <param name="type">Тип для десереализации</param>
+        /// <returns>Считанный объект</returns>
+        internal static object GetObject(string xml, Type type)
+        {
+            XmlSerializer xmlSer = new XmlSerializer(type);
+
+            using (MemoryStream s = new MemoryStream())
+            {
+                StreamWriter sW = new StreamWriter(s);
+                sW.Write(xml);
+                sW.Flush();
+                s.Position = 0;
+                object obj = xmlSer.Deserialize(s);
+                return obj;
+            }
+        }
+    }
+}
