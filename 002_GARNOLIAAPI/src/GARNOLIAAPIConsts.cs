@@ -32,7 +32,7 @@ namespace GARNOLIA.API
         /// {0} - files dir
         /// {1} - file name
         /// </summary>
-        public const String DOCUMENT_FILE_NAME_PATTERN = "{0}\\{1}";
+        public const String DOCUMENT_FILE_NAME_PATTERN = "{0}/{1}";
 
         /// <summary>
         /// format
@@ -54,13 +54,13 @@ namespace GARNOLIA.API
         /// {1} - list id
         /// {2} - files dir name
         /// </summary>
-        public const String LIST_FILES_DIR_PATTERN = "{0}\\{1}\\{2}";
+        public const String LIST_FILES_DIR_PATTERN = "{0}/{1}/{2}";
         /// <summary>
         /// format
         /// {0} - root dir
         /// {1} - files dir name
         /// </summary>
-        public const String DATABASE_FILES_DIR_PATTERN = "{0}\\{1}";
+        public const String DATABASE_FILES_DIR_PATTERN = "{0}/{1}";
 
         public const String SITE_IMAGES_LIST_NAME = "SiteImages";
         public const String SITE_IMAGES_LIST_TITLE = "Изображения";
@@ -74,8 +74,8 @@ namespace GARNOLIA.API
         public const String SYSTEM_DOCUMENTS_LIST_NAME = "SystemDocuments";
         public const String SYSTEM_DOCUMENTS_LIST_TITLE = "Системные файлы";
 
-        public const String LOG_FILE_NAME = "Logs\\log.txt";
-        public const String LOG_FILE_NAME_PATTERN = "{0}\\{1}";
+        public const String LOG_FILE_NAME = "Logs/log.txt";
+        public const String LOG_FILE_NAME_PATTERN = "{0}/{1}";
         public const int LOG_MAX_ARHIVE_FILES = 100;
         public const long LOG_FILE_SIZE = 5242880L;
         public const String LOG_CUSTOM_ERROR_PATTERN = "{0} \r\n{1} \r\n{2}";
@@ -450,13 +450,13 @@ namespace GARNOLIA.API
         /// {0} - root dir
         /// {1} - file name
         /// </summary>
-        public const String ROBOTS_FILE_PATTERN = "{0}\\{1}";
+        public const String ROBOTS_FILE_PATTERN = "{0}/{1}";
         /// <summary>
         /// format
         /// {0} - root dir
         /// {1} - file name
         /// </summary>
-        public const String SITE_MAP_FILE_PATTERN = "{0}\\{1}";
+        public const String SITE_MAP_FILE_PATTERN = "{0}/{1}";
         /// <summary>
         /// format
         /// {0} - root url
@@ -511,7 +511,7 @@ namespace GARNOLIA.API
         /// {1} - resource file name
         /// {2} -  resource name
         /// </summary>
-        public const string RESOURCE_FILE_NAME_PATTERN = "{0}\\{1}.{2}.resx";
+        public const string RESOURCE_FILE_NAME_PATTERN = "{0}/{1}.{2}.resx";
         public const string DEFAULT_RESOURCE_NAME = "en-US";
 
 
@@ -521,7 +521,7 @@ namespace GARNOLIA.API
         /// {0} - root folder
         /// {1} - file name
         /// </summary>
-        public const string INSTALL_LOCK_FILE_PATTERN = "{0}\\{1}";
+        public const string INSTALL_LOCK_FILE_PATTERN = "{0}/{1}";
 
         //web part
         public const String WEB_PART_TAG = "div";
@@ -618,28 +618,28 @@ namespace GARNOLIA.API
         /// {0} - root web site folder
         /// {1} - PATTERNS_FOLDER_NAME
         /// </summary>
-        public const String PATTERNS_FOLDER_NAME_PATTERN = "{0}\\{1}";
+        public const String PATTERNS_FOLDER_NAME_PATTERN = "{0}/{1}";
         /// <summary>
         /// format
         /// {0} - root web site folder
         /// {1} - patterns folder
         /// {2} - pattern name
         /// </summary>
-        public const String PATTERN_FOLDER_NAME_PATTERN = "{0}\\{1}\\{2}";
+        public const String PATTERN_FOLDER_NAME_PATTERN = "{0}/{1}/{2}";
         public const String PATTERN_XML_FILE_NAME = "SitePattern.xml";//файл с описанием шаблона
         /// <summary>
         /// format
         /// {0} - pattern folder name
         /// {1} - pattern name
         /// </summary>
-        public const String PATTERN_XML_FILE_PATH_PATTERN = "{0}\\{1}";//файл с описанием шаблона
+        public const String PATTERN_XML_FILE_PATH_PATTERN = "{0}/{1}";//файл с описанием шаблона
         public const String PATTERN_FILES_DIR_NAME = "Data";//папка с файлами данных
         /// <summary>
         /// format
         /// {0} - pattern files dir path
         /// {1} - PATTERN_FILES_DIR_NAME
         /// </summary>
-        public const String PATTERN_FILES_DIR_PATH_PATTERN = "{0}\\{1}";//полный путь к папке с файлами данных
+        public const String PATTERN_FILES_DIR_PATH_PATTERN = "{0}/{1}";//полный путь к папке с файлами данных
         public const String PATTERN_FILE_EXTENSION = "sp";//расширение файла шаблона
         /// <summary>
         /// format
@@ -647,7 +647,7 @@ namespace GARNOLIA.API
         /// {1} - pattern file name
         /// {2} - PATTERN_FILE_EXTENSION
         /// </summary>
-        public const String PATTERN_FILE_PATTERN = "{0}\\{1}.{2}";
+        public const String PATTERN_FILE_PATTERN = "{0}/{1}.{2}";
         /// <summary>
         /// format
         /// {0} - pattern file name

@@ -87,7 +87,7 @@ namespace GARNOLIA.API
 		/// <returns>Путь к файла.</returns>
 		private static string GetLockInstallFile ()
 		{
-			var result = string.Format ("{0}\\{1}", Config.Current.SiteRootDir.TrimEnd ('\\'), "install.lock");
+			var result = string.Format ("{0}/{1}", Config.Current.SiteRootDir.TrimEnd ('\\'), "install.lock");
 			return result;
 		}
 	}

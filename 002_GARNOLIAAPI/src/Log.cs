@@ -199,7 +199,7 @@ namespace GARNOLIA.API
                     }
                 }
 
-                var backUpLogFileName = string.Format("{0}\\{1}{2}{3}", originalDir, safeFileName, maxIndex + 1, extension);
+                var backUpLogFileName = string.Format("{0}/{1}{2}{3}", originalDir, safeFileName, maxIndex + 1, extension);
                 return backUpLogFileName;
             }
 

@@ -41,14 +41,13 @@ namespace GARNOLIA.API
 
         private static bool TryGetMasterPageContentFromCache(out MasterPageData data, string cacheKey)
         {
-            data = null;
-            return false;
+            return SiteCache.TryGetFromCache(cacheKey, out data);
         }
 
         private static bool SetMasterPageContentToCache(MasterPageData data, string cacheKey)
         {
-            data = null;
-            return false;
+            SiteCache.SetToCache(cacheKey, data, GARNOLIAAPIConsts.MASTER_PAGE_CACHE_SPAN);
+            return true;
         }
 
         private static bool TryGetMasterPageContentFromDataBase(out MasterPageData data, string name)

@@ -939,7 +939,7 @@ namespace GARNOLIA.API
         /// <returns></returns>
         private static string GetPatternsFolder()
         {
-            string format = @"{0}\{1}";
+            string format = @"{0}/{1}";
             string rootFolder = Config.Current.SiteRootDir.TrimEnd('\\');
             string patternsFolder = "Patterns";
             string path = string.Format(format, rootFolder, patternsFolder.TrimEnd('\\'));
@@ -953,7 +953,7 @@ namespace GARNOLIA.API
         /// <returns></returns>
         private static string GetPatternFolder(string patternName)
         {
-            string format = @"{0}\{1}\{2}";
+            string format = @"{0}/{1}/{2}";
             string rootFolder = Config.Current.SiteRootDir.TrimEnd('\\');
             string patternsFolder = "Patterns";
             string path = string.Format(format, rootFolder, patternsFolder.TrimEnd('\\'), patternName);
@@ -969,7 +969,7 @@ namespace GARNOLIA.API
         /// <param name="patternName">Имя шаблона</param>
         private static void CheckPathInFolder(string baseFolder, string path, string patternName)
         {
-            string fullBase = Path.GetFullPath(baseFolder).TrimEnd('\\') + "\\";
+            string fullBase = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string fullPath = Path.GetFullPath(path);
             if (!fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase))
             {
@@ -1021,7 +1021,7 @@ namespace GARNOLIA.API
         /// <returns></returns>
         private static string GetPatternXMLFileName(string patternFolder)
         {
-            string format = @"{0}\{1}";
+            string format = @"{0}/{1}";
             string path = string.Format(format, patternFolder.TrimEnd('\\'),
                 "SitePattern.xml");
             return path;
@@ -1033,7 +1033,7 @@ namespace GARNOLIA.API
         /// <returns></returns>
         private static string GetPatternFilesFolder(string patternFolder)
         {
-            string format = @"{0}\{1}";
+            string format = @"{0}/{1}";
             string path = string.Format(format, patternFolder.TrimEnd('\\'),
                 "Data");
             return path;
@@ -1082,7 +1082,7 @@ namespace GARNOLIA.API
         /// <returns></returns>
         private static string GetPatternFilePath(string allPatternsFolder, string patternName)
         {
-            string format = @"{0}\{1}.{2}";
+            string format = @"{0}/{1}.{2}";
             string path = string.Format(format, allPatternsFolder.TrimEnd('\\'),
                 patternName, "sp");
             CheckPathInFolder(allPatternsFolder, path, patternName);

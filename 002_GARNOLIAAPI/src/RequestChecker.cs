@@ -7,13 +7,18 @@ namespace GARNOLIA.API
     using GARNOLIA.DataBase;
     using GARNOLIA.DataBase.ListsValues;
     using GARNOLIA.API.Controllers;
-    using GARNOLIA.DataControllers;
-    using GARNOLIA.DataControllers.Filters;
 
     public class RequestChecker
     {
+        /// <summary>
+        /// Пока сайт не установлен, все запросы идут на страницу установки.
+        /// </summary>
         public static void CheckRequest()
         {
+            if (!GARNOLIAInstall.IsCMSInstall())
+            {
+                SiteUtilites.Redirect(URLsBuilder.URL_INSTALL);
+            }
         }
     }
 }

@@ -129,7 +129,7 @@ namespace GARNOLIA.API
 
         private static string GetResourceFilePath(string cultureName)
         {
-            var filePath = string.Format("{0}\\{1}.{2}.resx", _ResourcesDir, _ResourcesStartFileName, cultureName);
+            var filePath = string.Format("{0}/{1}.{2}.resx", _ResourcesDir, _ResourcesStartFileName, cultureName);
             return filePath;
         }
     }

@@ -138,13 +138,13 @@ namespace GARNOLIA.API
 
         private static string GetRobotsTxtFilePath(string siteRootDir)
         {
-            string result = string.Format("{0}\\{1}", siteRootDir.TrimEnd('\\'), "robots.txt");
+            string result = string.Format("{0}/{1}", siteRootDir.TrimEnd('\\'), "robots.txt");
             return result;
         }
 
         private static string GetSitemapFilePath(string siteRootDir)
         {
-            string result = string.Format("{0}\\{1}", siteRootDir.TrimEnd('\\'), "sitemap.xml");
+            string result = string.Format("{0}/{1}", siteRootDir.TrimEnd('\\'), "sitemap.xml");
             return result;
         }
 

@@ -72,13 +72,13 @@ namespace GARNOLIA.API
         {
             //all lists
 
-            IDataLibraryAccess[] allDataBaseData = GARNOLIA.DataBase.Modules.GetAllDataLibraryes();
+            IDataLibraryAccess[] allDataBaseData = Modules.GetAllDataLibraryes();
 
             CheckDataBasesData(allDataBaseData, expiredTimeSpan);
 
             //all Document libraries
 
-            IDocumentLibraryAccess[] allDataBaseDocument = GARNOLIA.DataBase.Modules.GetAllDocumentLibraryes();
+            IDocumentLibraryAccess[] allDataBaseDocument = Modules.GetAllDocumentLibraryes();
 
             CheckDataBasesDocuments(allDataBaseDocument, expiredTimeSpan);
         }

@@ -24,7 +24,7 @@ namespace GARNOLIA.API
             DataBase = null;
             Lists = new List<SitePatternListData>();
         }
-        public DataBase.DataBaseInfo DataBase { get; set; }
+        public DataBaseInfo DataBase { get; set; }
         public List<SitePatternListData> Lists { get; set; }
     }
     public class SitePatternListData

@@ -13,10 +13,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using SimpleDatabaseAdapter.ListsValues;
+using GARNOLIA.DataBase.ListsValues;
 using SQLinq;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Holds no state of its own besides the parent adapter. Every call reads the table name, the
@@ -282,7 +282,7 @@ namespace SimpleDatabaseAdapter
             // at 0 with the prefix sqlinq_. The collected parameters are handed to ReadData
             // together with the built query so the two stay consistent.
             var sqLinqResult = query.ToSQL(0, "sqlinq_");
-            var queryString = AllDataSQLQueryBuilder.GetSQLQueryGetItems(sqLinqResult, list, itemsState, getData, this._Parent.Config.TableAllDataName);
+            var queryString = AllDataSQLQueryBuilder.GetSQLQueryGetItems<T>(sqLinqResult, list, itemsState, getData, this._Parent.Config.TableAllDataName);
 
             int totalItemsCount;
             // Paging happens inside ReadData using PageIndex and ItemsInPage. ReadData also

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     public class AllDataColumns
     {
@@ -17,6 +17,10 @@ namespace SimpleDatabaseAdapter
         public const string COLUMN_IS_FOLDER = "IsFolder";
         public const string COLUMN_FOLDER_NAME = "FolderName";
         public const string COLUMN_FOLDER = "Folder";
+        internal const string Id = COLUMN_ID;
+        internal const string IsDeleted = COLUMN_DELETED;
+        internal const string IsFolder = COLUMN_IS_FOLDER;
+        internal const string DeletedDate = ListColumns.COLUMN_DELETED_DATE;
         public const SQLColumnType COLUMN_ID_TYPE = SQLColumnType.Int;
         public const SQLColumnType COLUMN_CREATE_DATE_TYPE = SQLColumnType.DateTime;
         public const SQLColumnType COLUMN_MODIFY_DATE_TYPE = SQLColumnType.DateTime;

@@ -6,7 +6,7 @@ using SQLinq;
 using System.Data.SqlClient;
 using System.Web;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     internal static class AllDataExtensions
     {

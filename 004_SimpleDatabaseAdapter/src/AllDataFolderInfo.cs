@@ -1,6 +1,6 @@
 using System;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     public class AllDataFolderInfo
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	/// <summary>
 	/// Класс, описывающий элемент в любом списке

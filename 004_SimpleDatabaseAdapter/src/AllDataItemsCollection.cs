@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     public class AllDataItemsCollection<T> : IEnumerable, IEnumerator
     {

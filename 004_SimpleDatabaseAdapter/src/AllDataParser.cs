@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     internal class AllDataParser
     {

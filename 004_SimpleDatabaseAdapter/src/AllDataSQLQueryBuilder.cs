@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     internal class AllDataSQLQueryBuilder
     {

@@ -1,19 +1,19 @@
 using System;
 using System.Data;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Вспомогательные методы для работы с таблицей данных
     /// </summary>
-    internal static class DataTableUtils
+    public static class DataTableUtilites
     {
         /// <summary>
         /// Получает значение из ячейки таблицы/метод
         /// </summary>
         /// <param name="cell">ячейка/метод</param>
         /// <returns>Значение данных/метод</returns>
-        internal static string GetFieldValue(object cell)
+        public static string GetFieldValue(object cell)
         {
             if (cell != null)
             {

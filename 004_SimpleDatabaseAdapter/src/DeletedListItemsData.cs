@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using SimpleDatabaseAdapter.ListsValues;
+using GARNOLIA.DataBase.ListsValues;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	public class DeletedListItemsData
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Преобразования строк между кодировками

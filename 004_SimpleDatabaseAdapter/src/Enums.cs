@@ -1,6 +1,6 @@
 using System;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Тип колонки
@@ -35,7 +35,24 @@ namespace SimpleDatabaseAdapter
         /// <summary>
         /// Дата
         /// </summary>
-        DateTime
+        DateTime,
+
+        NVarCharMax = String,
+        Url = String,
+        NvarcharMax_255 = String,
+        NText = Text,
+        Integer = Int,
+        ListItemNumber = Int,
+        Number = Float,
+        ListItemId = Float,
+        Decimal = Float,
+        Boolean = Bool,
+        Bit = Bool,
+
+        /// <summary>
+        /// Тип не задан
+        /// </summary>
+        Unknown = 99
     }
 
     public enum SQLQueryCondition

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     public static class Extensions
     {

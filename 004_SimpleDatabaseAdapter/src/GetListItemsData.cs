@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	public class GetListItemsData
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	/// <summary>
 	/// Класс, описывающий колонку в списке

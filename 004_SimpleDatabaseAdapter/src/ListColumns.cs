@@ -1,4 +1,4 @@
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	/// <summary>
 	/// Имена элементов таблицы списков
@@ -34,5 +34,15 @@ namespace SimpleDatabaseAdapter
 		/// Дата удаления
 		/// </summary>
 		internal const string COLUMN_DELETED_DATE = "DeletedDate";
+	}
+
+	/// <summary>
+	/// Имена колонок таблицы списков, как их называет Lists
+	/// </summary>
+	internal class ListTableColumns
+	{
+		internal const string Title = ListColumns.COLUMN_TITLE;
+		internal const string StaticName = ListColumns.COLUMN_STATIC_NAME;
+		internal const string Columns = ListColumns.COLUMN_COLUMNS;
 	}
 }

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlTypes;
 using System.Linq;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	/// <summary>
 	/// Описывает данные списка 
@@ -49,7 +49,7 @@ namespace SimpleDatabaseAdapter
 				{
 					if (_row != null)
 					{
-						if (DataTableUtils.TryGetFieldValueInt(_row[ListColumns.COLUMN_ID], out _Id) == false)
+						if (DataTableUtilites.TryGetFieldValueInt(_row[ListColumns.COLUMN_ID], out _Id) == false)
 						{
 							_Id = -1;
 						}
@@ -71,7 +71,7 @@ namespace SimpleDatabaseAdapter
 				{
 					if (_row != null)
 					{
-						_Title = DataTableUtils.GetFieldValue(_row[ListColumns.COLUMN_TITLE]);
+						_Title = DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_TITLE]);
 					}
 					else
 					{
@@ -98,7 +98,7 @@ namespace SimpleDatabaseAdapter
 				{
 					if (_row != null)
 					{
-						_StaticName = DataTableUtils.GetFieldValue(_row[ListColumns.COLUMN_STATIC_NAME]);
+						_StaticName = DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_STATIC_NAME]);
 					}
 					else
 					{
@@ -125,7 +125,7 @@ namespace SimpleDatabaseAdapter
 				{
 					if (_row != null)
 					{
-						_Columns = DataTableUtils.GetFieldValue(_row[ListColumns.COLUMN_COLUMNS]);
+						_Columns = DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_COLUMNS]);
 					}
 					else
 					{
@@ -153,7 +153,7 @@ namespace SimpleDatabaseAdapter
 				{
 					if (_row != null)
 					{
-						_SetIsDeleted = DataTableUtils.TryGetFieldValueBool(_row[ListColumns.COLUMN_DELETED], out _IsDeleted);
+						_SetIsDeleted = DataTableUtilites.TryGetFieldValueBool(_row[ListColumns.COLUMN_DELETED], out _IsDeleted);
 					}
 					if (_SetIsDeleted == false)
 					{
@@ -180,7 +180,7 @@ namespace SimpleDatabaseAdapter
 			{
 				if ((_DeletedDate == SqlDateTime.MinValue.Value) && (_row != null))
 				{
-					if (DataTableUtils.TryGetFieldValueDateTime(_row[ListColumns.COLUMN_DELETED_DATE], out _DeletedDate) == false)
+					if (DataTableUtilites.TryGetFieldValueDateTime(_row[ListColumns.COLUMN_DELETED_DATE], out _DeletedDate) == false)
 					{
 						return SqlDateTime.MinValue.Value;
 					}

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
 	/// <summary>
 	/// Коллекция списков
@@ -38,7 +38,7 @@ namespace SimpleDatabaseAdapter
 		/// </summary>
 		/// <param name="index">Номер ListData в таблице</param>
 		/// <returns></returns>
-		public global::SimpleDatabaseAdapter.ListData this[int index]
+		public global::GARNOLIA.DataBase.ListData this[int index]
 		{
 			get
 			{

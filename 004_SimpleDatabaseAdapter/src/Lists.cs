@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Web;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Коллекция списков

@@ -1,4 +1,4 @@
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     // Константы запросов, уже используемых для создания запросов
     internal class SQLPatterns

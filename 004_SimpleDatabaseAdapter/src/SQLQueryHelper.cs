@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     internal class SQLQueryHelper
     {

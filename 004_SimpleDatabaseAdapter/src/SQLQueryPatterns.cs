@@ -1,4 +1,4 @@
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     internal class SQLQueryPatterns
     {

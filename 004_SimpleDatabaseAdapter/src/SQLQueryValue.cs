@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Web;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Хелпер, преобразующий значения для SQL в строку

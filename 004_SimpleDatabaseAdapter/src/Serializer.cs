@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     using System.Xml;
     using System.Xml.Serialization;

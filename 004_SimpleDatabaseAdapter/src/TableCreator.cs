@@ -9,7 +9,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     internal class TableCreator
     {

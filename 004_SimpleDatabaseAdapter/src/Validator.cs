@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 
-namespace SimpleDatabaseAdapter
+namespace GARNOLIA.DataBase
 {
     /// <summary>
     /// Валидатор

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace SimpleDatabaseAdapter.ListsValues
+namespace GARNOLIA.DataBase.ListsValues
 {
     /// <summary>
     /// Содержит столбцы таблицы.

@@ -1,4 +1,4 @@
-namespace SimpleDatabaseAdapter.ListsValues
+namespace GARNOLIA.DataBase.ListsValues
 {
 	public class ListValue
 	{

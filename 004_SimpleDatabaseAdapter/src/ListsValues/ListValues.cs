@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 
-namespace SimpleDatabaseAdapter.ListsValues
+namespace GARNOLIA.DataBase.ListsValues
 {
 	public class ListValues
 	{

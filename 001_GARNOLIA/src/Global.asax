@@ -1,0 +1,1 @@
+<%@ Application Inherits="GARNOLIA.MvcApplication" Language="C#" %>
