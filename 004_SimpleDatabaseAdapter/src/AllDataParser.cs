@@ -61,7 +61,7 @@ namespace GARNOLIA.DataBase
                 while (reader.Read())
                 {
                     itemIndex++;
-                    if (itemIndex > startIndex && itemIndex - startIndex <= itemsInPage)
+                    if (pageIndex == -1 || (itemIndex > startIndex && itemIndex - startIndex <= itemsInPage))
                     {
                         object item = constructor.Invoke(new object[] { });
                         result.Add((T)item);

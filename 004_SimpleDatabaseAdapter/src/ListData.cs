@@ -71,7 +71,7 @@ namespace GARNOLIA.DataBase
 				{
 					if (_row != null)
 					{
-						_Title = DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_TITLE]);
+						_Title = System.Web.HttpUtility.HtmlDecode(DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_TITLE]));
 					}
 					else
 					{
@@ -98,7 +98,7 @@ namespace GARNOLIA.DataBase
 				{
 					if (_row != null)
 					{
-						_StaticName = DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_STATIC_NAME]);
+						_StaticName = System.Web.HttpUtility.HtmlDecode(DataTableUtilites.GetFieldValue(_row[ListColumns.COLUMN_STATIC_NAME]));
 					}
 					else
 					{

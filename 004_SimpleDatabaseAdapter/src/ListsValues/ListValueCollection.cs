@@ -32,7 +32,7 @@ namespace GARNOLIA.DataBase.ListsValues
 			set
 			{
 				ListValue res = CheckAndGetListValue(column);
-				res.Value = value;
+				res.Value = value.Value;
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace GARNOLIA.DataBase.ListsValues
 			set
 			{
 				ListValue res = CheckAndGetListValue(columnName);
-				res.Value = value;
+				res.Value = value.Value;
 			}
 		}
 
