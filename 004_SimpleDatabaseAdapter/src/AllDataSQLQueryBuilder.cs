@@ -20,11 +20,11 @@ namespace GARNOLIA.DataBase
                 row[AllDataColumns.COLUMN_LIST_ID].Value = list.Id;
                 row[AllDataColumns.COLUMN_DELETED].Value = false;
 
-                if (!row.ContainsValue(AllDataColumns.COLUMN_FOLDER))
+                if (!row.ContainsValue(AllDataColumns.COLUMN_FOLDER) || row[AllDataColumns.COLUMN_FOLDER].Value == null)
                 {
                     row[AllDataColumns.COLUMN_FOLDER].Value = string.Empty;
                 }
-                if (!row.ContainsValue(AllDataColumns.COLUMN_IS_FOLDER))
+                if (!row.ContainsValue(AllDataColumns.COLUMN_IS_FOLDER) || row[AllDataColumns.COLUMN_IS_FOLDER].Value == null)
                 {
                     row[AllDataColumns.COLUMN_IS_FOLDER].Value = false;
                 }
