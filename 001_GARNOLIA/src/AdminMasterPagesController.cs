@@ -18,6 +18,7 @@ namespace GARNOLIA
         }
 
         [HttpPost]
+        [ValidateInput(false)]
         public ActionResult Index(MasterPageData pageData)
         {
             ViewBag.HTMLEditorScriptsDir = HTMLEditor.GetHTMLEditorScriptDir();
