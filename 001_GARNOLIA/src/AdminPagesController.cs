@@ -56,6 +56,7 @@ namespace GARNOLIA
         }
 
         [HttpPost]
+        [ValidateInput(false)]
         /// <summary>
         /// Метод добавления страницы
         /// </summary>
