@@ -74,7 +74,7 @@ namespace GARNOLIA.API
                     pageData.ContentFound = GetContentFound(page.Content6, searchText);
                 else if (IsContainsText(page.Content7, searchText))
                     pageData.ContentFound = GetContentFound(page.Content7, searchText);
-                else
+                else if (!IsContainsText(page.Title, searchText))
                     isPageAdded = false;
 
                 if (isPageAdded)

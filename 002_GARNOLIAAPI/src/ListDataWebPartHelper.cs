@@ -222,7 +222,7 @@ namespace GARNOLIA.API
                 {
                     continue;
                 }
-                addValues[column] = values[column];
+                addValues[column.Name] = values[column];
             }
             return addValues;
         }
