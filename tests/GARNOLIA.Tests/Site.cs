@@ -48,12 +48,18 @@ namespace GARNOLIA.Tests
         /// <summary>A multipart form post with one file in the field "file".</summary>
         public Page PostFile(string url, string fileName, byte[] content, params string[] nameValues)
         {
+            return PostFileIn("file", url, fileName, content, nameValues);
+        }
+
+        /// <summary>A multipart form post with one file in the field fileField.</summary>
+        public Page PostFileIn(string fileField, string url, string fileName, byte[] content, params string[] nameValues)
+        {
             var form = new MultipartFormDataContent();
             for (int i = 0; i < nameValues.Length; i += 2)
             {
                 form.Add(new StringContent(nameValues[i + 1]), nameValues[i]);
             }
-            form.Add(new ByteArrayContent(content), "file", fileName);
+            form.Add(new ByteArrayContent(content), fileField, fileName);
             return Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = form });
         }
 
