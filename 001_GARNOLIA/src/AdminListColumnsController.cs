@@ -119,7 +119,7 @@ namespace GARNOLIA
 			var model = new ListColumnModel();
 
 			model.StaticName = column.StaticName;
-			model.Title = column.Title;
+			model.Title = System.Web.HttpUtility.HtmlDecode(column.Title);
 			model.Type = (column.Type).ToString();
 			model.ShowInView = column.ShowInView;
 			return View(model);
