@@ -66,8 +66,9 @@ namespace GARNOLIA.Tests
 
             var edit = client.Get("/_admin/list/" + list + "/editcolumn/cInt");
             Assert.Equal(columnsUrl, client.Post("/_admin/list/" + list + "/editcolumn/cInt",
-                "StaticName", edit.Field("StaticName"), "Type", edit.Field("Type"), "Title", "Число", "ShowInView", "false").Location);
-            Assert.Matches("Число</a></td>\\s*<td>cInt</td>\\s*<td>Int</td>\\s*<td>нет</td>", client.Get(columnsUrl).Html);
+                "StaticName", edit.Field("StaticName"), "Type", edit.Field("Type"), "Title", "Число & цифра", "ShowInView", "false").Location);
+            Assert.Matches("Число &amp; цифра</a></td>\\s*<td>cInt</td>\\s*<td>Int</td>\\s*<td>нет</td>", client.Get(columnsUrl).Html);
+            Assert.Equal("Число & цифра", client.Get("/_admin/list/" + list + "/editcolumn/cInt").Field("Title"));
 
             Assert.Equal(columnsUrl, client.Post("/AdminListColumns/DeleteColumn", "dataBaseName", "", "listStaticName", list, "columnName", "cFloat").Location);
             Assert.DoesNotContain("cFloat", client.Get(columnsUrl).Html);
