@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using GARNOLIA.API;
@@ -151,6 +152,34 @@ namespace GARNOLIA.Tests
             library.ClearFiles(library.DataAdapter.Lists.GetList<SiteFilesData>());
             Assert.False(File.Exists(file.FilePath));
             Assert.False(SiteFiles.Contains("отчет 1.txt", folder));
+        }
+
+        [Fact]
+        public void ScheduledCleanUpPurgesFilesDeletedTenDaysAgo()
+        {
+            var library = Modules.UserDocumentLibrary;
+            string folder = NewName();
+            long oldId = SiteFiles.Save(new MemoryStream(new byte[] { 1 }), "old.txt", folder);
+            long newId = SiteFiles.Save(new MemoryStream(new byte[] { 2 }), "new.txt", folder);
+            var files = SiteFiles.Get(new GetListItemsData(), folder);
+            SiteFiles.Delete(oldId);
+            SiteFiles.Delete(newId);
+            using (var connection = new SqlConnection(DataBaseTests.ConnectionString))
+            using (var command = new SqlCommand("UPDATE [UserDocumentLibrary_AllData] SET [ModifyDate] = @date WHERE [Id] = @id", connection))
+            {
+                command.Parameters.AddWithValue("@date", DateTime.Now.AddDays(-11));
+                command.Parameters.AddWithValue("@id", oldId);
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+
+            Services.ScheduledCheckDataBases(true);
+
+            var deleted = library.DataAdapter.AllData.GetDeletedItems<SiteFilesData>().DeletedItems.Rows.Select(x => (long)x["Id"].Value).ToArray();
+            Assert.DoesNotContain(oldId, deleted);
+            Assert.Contains(newId, deleted);
+            Assert.False(File.Exists(files.Single(x => x.Id == oldId).FilePath));
+            Assert.True(File.Exists(files.Single(x => x.Id == newId).FilePath));
         }
 
         [Fact]
