@@ -772,7 +772,7 @@ namespace GARNOLIA.API
                 }
                 if (Pages.Contains(page.StaticName))
                 {
-                    Pages.Delete(page.Id);
+                    Pages.Delete(Pages.Get(page.StaticName).Id);
                 }
                 Pages.Add(page);
             }
@@ -792,7 +792,7 @@ namespace GARNOLIA.API
             {
                 if (MasterPages.Contains(masterPage.StaticName))
                 {
-                    MasterPages.Delete(masterPage.Id);
+                    MasterPages.Delete(MasterPages.Get(masterPage.StaticName).Id);
                 }
                 MasterPages.Add(masterPage);
             }
