@@ -250,15 +250,17 @@ namespace GARNOLIA.Tests
         }
 
         [Fact]
-        public void J20_PatternIsCreatedFromChosenPagesDownloadedRestoredAndDeleted()
+        public void J20_PatternIsCreatedFromChosenPagesAndListsDownloadedRestoredAndDeleted()
         {
             var sa = SiteClient.LoggedIn();
-            string pattern = NewName("pattern"), page = NewName("patpage");
+            string pattern = NewName("pattern"), page = NewName("patpage"), list = NewName("patlist");
             AddPage(sa, page);
+            sa.Post("/_admin/addlist", "Title", list);
 
             var form = sa.Get("/_admin/addpattern").Html;
             string pageIndex = Regex.Match(form, "name=\"(Pages\\[\\d+\\])\\.Element\\.Name\" type=\"hidden\" value=\"" + page + "\"").Groups[1].Value;
-            var fields = FormFields(form, name => name == pageIndex + ".Checked").ToList();
+            string listIndex = Regex.Match(form, "name=\"(Lists\\[\\d+\\]\\.ListsNames\\[\\d+\\])\\.Element\\.Name\" type=\"hidden\" value=\"" + list + "\"").Groups[1].Value;
+            var fields = FormFields(form, name => name == pageIndex + ".Checked" || name == listIndex + ".Checked").ToList();
             fields[fields.IndexOf("PatternName") + 1] = pattern;
             Assert.Equal("/_admin/patterns", sa.Post("/_admin/addpattern", fields.ToArray()).Location);
             Assert.Contains("Шаблон с таким именем уже существует.", sa.Post("/_admin/addpattern", fields.ToArray()).Html);
@@ -272,6 +274,7 @@ namespace GARNOLIA.Tests
             {
                 string xml = reader.ReadToEnd();
                 Assert.Contains("<StaticName>" + page + "</StaticName>", xml);
+                Assert.Contains("<StaticName>" + list + "</StaticName>", xml);
                 Assert.DoesNotContain("<StaticName>Главная</StaticName>", xml);
             }
 
