@@ -15,15 +15,16 @@ build_all() {
   { cat "$RUN_DIR/build.log"; return 1; }
 }
 
-# Copies the built site root to $1, keeping the files the running site writes itself there
-# (Web.config gets a new machineKey and App_Data/SiteConfig.xml the connection string at install).
+# Copies the built site root to $1, keeping the settings the running site wrote there at install
+# (App_Data/SiteConfig.xml holds the connection string); its other data (install.lock, Logs, Files,
+# Patterns) is not in the source, so it stays too.
 sync_site() {
-  local dest=$1 f
-  mkdir -p "$dest/App_Data"
-  for f in Web.config App_Data/SiteConfig.xml; do [ -f "$dest/$f" ] && cp "$dest/$f" "$dest/$f.keep"; done
+  local dest=$1 settings=App_Data/SiteConfig.xml
+  [ -f "$dest/$settings" ] && cp "$dest/$settings" "$dest/$settings.keep"
+  mkdir -p "$dest"
   cp -r "$TOP/001_GARNOLIA/src/." "$dest/"
   rm -rf "$dest/obj"
-  for f in Web.config App_Data/SiteConfig.xml; do [ -f "$dest/$f.keep" ] && mv "$dest/$f.keep" "$dest/$f"; done
+  [ -f "$dest/$settings.keep" ] && mv "$dest/$settings.keep" "$dest/$settings"
   return 0
 }
 
