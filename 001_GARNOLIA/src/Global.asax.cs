@@ -15,10 +15,14 @@ namespace GARNOLIA
 
         protected void Application_BeginRequest()
         {
-            RequestChecker.CheckRequest();
+            // one connection test a request: an installed site runs the daily clean-up, another goes to the install
             if (GARNOLIAInstall.IsCMSInstall())
             {
                 Services.Run();
+            }
+            else
+            {
+                RequestChecker.CheckRequest();
             }
         }
 
