@@ -209,6 +209,7 @@ namespace GARNOLIA
         public ActionResult RestorePage(long id)
         {
             Pages.Restore(id);
+            Routing.RegisterRoutes(System.Web.Routing.RouteTable.Routes, true);
             return SiteUtilites.GetRedirect("/_admin/cart");
         }
         #endregion

@@ -118,6 +118,7 @@ namespace GARNOLIA
                     DataBaseInfo[] dataBases;
                     Patterns.RestoreSiteFromPattern(model, out dataBases);
                     SiteConfig.CurrentSiteConfigsFromFile.AddCustomDataBases(dataBases);
+                    Routing.RegisterRoutes(RouteTable.Routes, true);
 
                     ViewBag.RestoreMessage = "Сайт успешно восстановлен из шаблона.";
 

@@ -86,6 +86,7 @@ namespace GARNOLIA.Tests
                 sa.Post("/AdminFilesItems/DeleteItem", "dataBaseName", "", "listStaticName", library, "id", id.ToString(), "rootFolder", "");
             }
             sa.Post("/AdminPages/DeletePage", "id", pageId.ToString(), "rootFolder", "");
+            AddPage(sa, NewName("cartother")); // saving another page drops the deleted page's route
             var cart = Cart(sa);
             foreach (var text in new[] { item1, item2, file1, file2, page })
             {
@@ -104,6 +105,7 @@ namespace GARNOLIA.Tests
                 Assert.DoesNotContain(text, cart);
             }
             Assert.Contains(page, sa.Get("/_admin/pages").Html);
+            Assert.Contains("<title>" + page + "</title>", new SiteClient().Get("/" + page).Html);
 
             // by group
             sa.Post("/AdminListItems/DeleteItem", "dataBaseName", "", "listStaticName", list, "id", itemIds[0].ToString(), "rootFolder", "");
@@ -254,7 +256,7 @@ namespace GARNOLIA.Tests
         {
             var sa = SiteClient.LoggedIn();
             string pattern = NewName("pattern"), page = NewName("patpage"), list = NewName("patlist");
-            AddPage(sa, page);
+            long pageId = AddPage(sa, page);
             sa.Post("/_admin/addlist", "Title", list);
 
             var form = sa.Get("/_admin/addpattern").Html;
@@ -278,9 +280,13 @@ namespace GARNOLIA.Tests
                 Assert.DoesNotContain("<StaticName>Главная</StaticName>", xml);
             }
 
-            // restores over a site that has the page: from the saved name, then from the uploaded file
+            // restores from the saved name a deleted page whose route another saved page dropped,
+            // then from the uploaded file over a site that has the page
+            sa.Post("/AdminPages/DeletePage", "id", pageId.ToString(), "rootFolder", "");
+            AddPage(sa, NewName("patother"));
             var restored = sa.Post("/_admin/restorefrompattern", "RestoreFromFile", "false", "SitePatternName", pattern, "ClearSiteData", "false");
             Assert.Contains("Сайт успешно восстановлен из шаблона.", restored.Html);
+            Assert.Contains("<title>" + page + "</title>", new SiteClient().Get("/" + page).Html);
             restored = sa.PostFile("/_admin/restorefrompattern", pattern + ".sp", file, "RestoreFromFile", "true", "SitePatternName", pattern, "ClearSiteData", "false");
             Assert.Contains("Сайт успешно восстановлен из шаблона.", restored.Html);
             Assert.Single(Regex.Matches(sa.Get("/_admin/pages").Html, "<td><a href=\"/_admin/editpage/\\d+\">" + page + "</a></td>"));
