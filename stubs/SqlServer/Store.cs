@@ -232,12 +232,12 @@ sealed class Database
     void AddColumnsStmt(AddColumns s)
     {
         var t = NeedTable(s.Table);
+        tables.Clear();
         foreach (var c in s.Columns)
         {
             if (c.Identity) throw new SqlError(50000, "The SQL Server stand-in cannot add an identity column to an existing table.");
             if (t.Find(c.Name) != null)
                 throw new SqlError(2705, "Column names in each table must be unique. Column name '" + c.Name + "' in table '" + t.Name + "' is specified more than once.");
-            tables.Clear();
             Exec("ALTER TABLE " + Q(t.Name) + " ADD COLUMN " + ColumnSql(c, false), new List<object>());   // SQLite adds no NOT NULL column without a default
         }
     }
@@ -292,16 +292,15 @@ sealed class Database
     Result SelectStmt(Select s, Dictionary<string, object> prms)
     {
         var t = NeedTable(s.Table);
-        var cols = s.Star ? t.Columns.ToList() : s.Items.Select(item =>
+        var source = s.Star ? t.Columns.ToList() : s.Items.Select(item =>
         {
             if (item.Expr.Kind != NodeKind.Column)
                 throw new SqlError(50000, "The SQL Server stand-in supports only column names in a SELECT list with FROM.");
-            var c = t.Need(item.Expr.Text);
-            return new ColumnInfo { Name = item.Alias ?? c.Name, Type = c.Type, Identity = c.Identity };
+            return t.Need(item.Expr.Text);
         }).ToList();
+        var cols = s.Star ? source : source.Select((c, i) => new ColumnInfo { Name = s.Items[i].Alias ?? c.Name, Type = c.Type, Identity = c.Identity }).ToList();
         var args = new List<object>();
-        var source = s.Star ? t.Columns.Select(c => c.Name) : s.Items.Select(i => t.Need(i.Expr.Text).Name);
-        var sql = new StringBuilder("SELECT " + string.Join(", ", source.Select(Q)) + " FROM " + Q(t.Name));
+        var sql = new StringBuilder("SELECT " + string.Join(", ", source.Select(c => Q(c.Name))) + " FROM " + Q(t.Name));
         sql.Append(WhereSql(s.Where, t, prms, args));
         if (s.Order.Count > 0)
             sql.Append(" ORDER BY " + string.Join(", ", s.Order.Select(o => Q(t.Need(o.Column).Name) + (o.Desc ? " DESC" : ""))));
@@ -432,17 +431,16 @@ sealed class Database
     {
         if (v == null || v is DBNull) return null;
         var type = col.Type;
-        string s = v as string;
+        string s = (v as string)?.Trim();
         switch (type.Kind)
         {
             case SqlKind.Bit:
                 if (v is bool b) return b ? 1L : 0L;
                 if (s != null)
                 {
-                    string x = s.Trim();
-                    if (x.Equals("true", StringComparison.OrdinalIgnoreCase)) return 1L;
-                    if (x.Equals("false", StringComparison.OrdinalIgnoreCase)) return 0L;
-                    if (long.TryParse(x, NumberStyles.AllowLeadingSign, Inv, out long n)) return n != 0 ? 1L : 0L;
+                    if (s.Equals("true", StringComparison.OrdinalIgnoreCase)) return 1L;
+                    if (s.Equals("false", StringComparison.OrdinalIgnoreCase)) return 0L;
+                    if (long.TryParse(s, NumberStyles.AllowLeadingSign, Inv, out long n)) return n != 0 ? 1L : 0L;
                     throw ConversionError(v, type);
                 }
                 if (v is DateTime) throw ConversionError(v, type);
@@ -453,8 +451,8 @@ sealed class Database
                 long value;
                 if (s != null)
                 {
-                    if (s.Trim().Length == 0) value = 0;
-                    else if (!long.TryParse(s.Trim(), NumberStyles.AllowLeadingSign, Inv, out value)) throw ConversionError(v, type);
+                    if (s.Length == 0) value = 0;
+                    else if (!long.TryParse(s, NumberStyles.AllowLeadingSign, Inv, out value)) throw ConversionError(v, type);
                 }
                 else if (v is bool bv) value = bv ? 1 : 0;
                 else if (v is long l) value = l;
@@ -471,8 +469,8 @@ sealed class Database
             case SqlKind.Float:
                 if (s != null)
                 {
-                    if (s.Trim().Length == 0) return 0.0;
-                    if (double.TryParse(s.Trim(), NumberStyles.Float, Inv, out double f)) return f;
+                    if (s.Length == 0) return 0.0;
+                    if (double.TryParse(s, NumberStyles.Float, Inv, out double f)) return f;
                     throw new SqlError(8114, "Error converting data type nvarchar to float.");
                 }
                 if (v is DateTime) throw ConversionError(v, type);
@@ -488,11 +486,9 @@ sealed class Database
             default: // NVARCHAR
                 string text = v switch
                 {
-                    string str => str,
                     bool tb => tb ? "1" : "0",
                     DateTime tdt => tdt.ToString(DateFormat, Inv),
-                    double td => td.ToString("R", Inv),
-                    _ => Convert.ToString(v, Inv)
+                    _ => Text(v)
                 };
                 if (write && type.Length > 0 && text.Length > type.Length)
                     throw new SqlError(8152, "String or binary data would be truncated in column '" + col.Name + "'.");
@@ -510,11 +506,9 @@ sealed class Database
     }
 
     /// <summary>SQL Server's DATETIME keeps time in 1/300 s steps.</summary>
-    public static DateTime RoundToDateTime(DateTime d)
-    {
-        long steps = (long)Math.Round(d.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond);
-        return d.Date.AddTicks((long)Math.Round(steps * (double)TimeSpan.TicksPerSecond / 300.0));
-    }
+    public static long ToSteps(TimeSpan time) => (long)Math.Round(time.Ticks * 300.0 / TimeSpan.TicksPerSecond);
+    public static long StepsToTicks(long steps) => (long)Math.Round(steps * (double)TimeSpan.TicksPerSecond / 300.0);
+    public static DateTime RoundToDateTime(DateTime d) => d.Date.AddTicks(StepsToTicks(ToSteps(d.TimeOfDay)));
 
     /// <summary>A stored SQLite value as the CLR value of the column's SQL type.</summary>
     static object FromStorage(object raw, SqlType type)
@@ -529,7 +523,7 @@ sealed class Database
             case SqlKind.DateTime:
                 string text = Convert.ToString(raw, Inv);
                 return DateTime.TryParseExact(text, DateFormat, Inv, DateTimeStyles.None, out var d) ? d : ParseDate(text);
-            default: return raw as string ?? (raw is double dd ? dd.ToString("R", Inv) : Convert.ToString(raw, Inv));
+            default: return Text(raw);
         }
     }
 

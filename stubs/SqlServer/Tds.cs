@@ -26,7 +26,7 @@ sealed class TdsReader
     public byte[] Bytes(int n) { var v = b.AsSpan(Pos, n).ToArray(); Pos += n; return v; }
     public string Chars(int n) => Encoding.Unicode.GetString(Bytes(n * 2));
 
-    static readonly DateTime Base1900 = new DateTime(1900, 1, 1);
+    public static readonly DateTime Base1900 = new DateTime(1900, 1, 1);
 
     /// <summary>Reads TYPE_INFO and the value of one RPC parameter, as a CLR value (null for NULL).</summary>
     public object TypedValue()
@@ -92,7 +92,7 @@ sealed class TdsReader
         if (n == 4) { int days = UShort(); return Base1900.AddDays(days).AddMinutes(UShort()); }
         int d = Int();
         uint steps = (uint)Int();
-        return Base1900.AddDays(d).AddTicks((long)Math.Round(steps * (double)TimeSpan.TicksPerSecond / 300.0));
+        return Base1900.AddDays(d).AddTicks(Database.StepsToTicks(steps));
     }
 
     /// <summary>Partially length-prefixed bytes: total length, then chunks up to a zero-length chunk.</summary>
@@ -109,7 +109,6 @@ sealed class TdsReader
 sealed class TdsWriter
 {
     public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };  // SQL_Latin1_General_CP1_CI_AS
-    static readonly DateTime Base1900 = new DateTime(1900, 1, 1);
     public readonly MemoryStream Buf = new MemoryStream();
 
     public void Byte(int v) => Buf.WriteByte((byte)v);
@@ -193,8 +192,8 @@ sealed class TdsWriter
                 case SqlKind.DateTime:
                     if (v == null) { Byte(0); break; }
                     var d = (DateTime)v;
-                    long steps = (long)Math.Round(d.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond);
-                    int days = (int)(d.Date - Base1900).TotalDays;
+                    long steps = Database.ToSteps(d.TimeOfDay);
+                    int days = (int)(d.Date - TdsReader.Base1900).TotalDays;
                     if (steps >= 300L * 86400) { days++; steps = 0; }
                     Byte(8); Int(days); Int((int)steps);
                     break;
