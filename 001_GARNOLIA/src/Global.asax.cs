@@ -15,15 +15,7 @@ namespace GARNOLIA
 
         protected void Application_BeginRequest()
         {
-            // one connection test a request: an installed site runs the daily clean-up, another goes to the install
-            if (GARNOLIAInstall.IsCMSInstall())
-            {
-                Services.Run();
-            }
-            else
-            {
-                RequestChecker.CheckRequest();
-            }
+            RequestChecker.CheckRequest();
         }
 
         protected void Application_Error()

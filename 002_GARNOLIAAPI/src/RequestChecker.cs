@@ -11,11 +11,16 @@ namespace GARNOLIA.API
     public class RequestChecker
     {
         /// <summary>
-        /// Пока сайт не установлен, все запросы идут на страницу установки.
+        /// Одна проверка подключения на запрос: установленный сайт запускает ежедневную очистку,
+        /// пока сайт не установлен, все запросы идут на страницу установки.
         /// </summary>
         public static void CheckRequest()
         {
-            if (!GARNOLIAInstall.IsCMSInstall())
+            if (GARNOLIAInstall.IsCMSInstall())
+            {
+                Services.Run();
+            }
+            else
             {
                 SiteUtilites.Redirect(URLsBuilder.URL_INSTALL);
             }
