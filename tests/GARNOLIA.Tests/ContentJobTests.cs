@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -55,13 +56,8 @@ namespace GARNOLIA.Tests
             var basic = _Client.Get(editUrl);
             Assert.Equal("<p>full</p>", TextArea(basic, "MainContent"));
             var fields = new[] { "Id", "StaticName", "Folder", "URL", "Head", "Content1", "Content2", "Content3", "Content4", "Content5", "Content6", "Content7" };
-            var post = new string[fields.Length * 2 + 6];
-            for (int i = 0; i < fields.Length; i++)
-            {
-                post[2 * i] = fields[i];
-                post[2 * i + 1] = basic.Field(fields[i]);
-            }
-            Array.Copy(new[] { "Title", title + "b", "MainContent", "<p>basic</p>", "isClose", "True" }, 0, post, fields.Length * 2, 6);
+            var post = fields.SelectMany(field => new[] { field, basic.Field(field) })
+                .Concat(new[] { "Title", title + "b", "MainContent", "<p>basic</p>", "isClose", "True" }).ToArray();
             Assert.Equal("/_admin/pages?rootFolder=" + title, _Client.Post(editUrl, post).Location);
 
             full = _Client.Get(editUrl + "?isFullEdit=1");

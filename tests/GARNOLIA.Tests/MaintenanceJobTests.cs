@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -232,25 +231,6 @@ namespace GARNOLIA.Tests
             return fields.ToArray();
         }
 
-        /// <summary>A file as sa downloads it (SiteClient reads answers as text).</summary>
-        private static byte[] DownloadAsSa(string url)
-        {
-            var handler = new HttpClientHandler { CookieContainer = new CookieContainer() };
-            using (var http = new HttpClient(handler) { BaseAddress = new Uri(Environment.GetEnvironmentVariable("GARNOLIA_SITE") ?? "http://127.0.0.1:18080") })
-            {
-                string token = new Page { Html = http.GetStringAsync("/_admin/login").Result }.Field("__RequestVerificationToken");
-                http.PostAsync("/_admin/login", new FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    { "__RequestVerificationToken", token }, { "UserName", "sa" }, { "Password", SiteClient.SA_PASSWORD }, { "RememberMe", "false" }
-                })).Result.Dispose();
-                using (var response = http.GetAsync(url).Result)
-                {
-                    Assert.Equal("attachment; filename=" + url.Substring(url.LastIndexOf('/') + 1) + ".sp", response.Content.Headers.ContentDisposition.ToString());
-                    return response.Content.ReadAsByteArrayAsync().Result;
-                }
-            }
-        }
-
         [Fact]
         public void J20_PatternIsCreatedFromChosenPagesAndListsDownloadedRestoredAndDeleted()
         {
@@ -268,7 +248,9 @@ namespace GARNOLIA.Tests
             Assert.Contains("Шаблон с таким именем уже существует.", sa.Post("/_admin/addpattern", fields.ToArray()).Html);
             Assert.Contains("/_admin/pattern/" + pattern, sa.Get("/_admin/patterns").Html);
 
-            byte[] file = DownloadAsSa("/_admin/pattern/" + pattern);
+            string disposition;
+            byte[] file = sa.Download("/_admin/pattern/" + pattern, out disposition);
+            Assert.Equal("attachment; filename=" + pattern + ".sp", disposition);
             // the .sp file is a zip holding SitePattern.xml alone: inflate it after its local header
             Assert.Equal("PK", Encoding.ASCII.GetString(file, 0, 2));
             int start = 30 + BitConverter.ToUInt16(file, 26) + BitConverter.ToUInt16(file, 28);

@@ -132,10 +132,10 @@ namespace GARNOLIA.Tests
         /// <summary>Opens the page and posts its (only) web-part form with its antispam and web-part id fields.</summary>
         private static Page SubmitWebPart(SiteClient visitor, string url, Func<string, string[], Page> post)
         {
-            var html = visitor.Get(url).Html;
-            var action = WebUtility.HtmlDecode(Regex.Match(html, "<form action=\"([^\"]+)\"").Groups[1].Value);
-            var id = Regex.Match(html, "name=\"webpartidfor_([^\"]+)\"").Groups[1].Value;
-            return post(action, new[] { "antispamfor_" + id, new Page { Html = html }.Field("antispamfor_" + id), "webpartidfor_" + id, id });
+            var page = visitor.Get(url);
+            var action = WebUtility.HtmlDecode(Regex.Match(page.Html, "<form action=\"([^\"]+)\"").Groups[1].Value);
+            var id = Regex.Match(page.Html, "name=\"webpartidfor_([^\"]+)\"").Groups[1].Value;
+            return post(action, new[] { "antispamfor_" + id, page.Field("antispamfor_" + id), "webpartidfor_" + id, id });
         }
 
         private static string[] Concat(string[] first, params string[] second)

@@ -63,6 +63,16 @@ namespace GARNOLIA.Tests
             return Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = form });
         }
 
+        /// <summary>A file download: its bytes and its Content-Disposition header.</summary>
+        public byte[] Download(string url, out string contentDisposition)
+        {
+            using (var response = _Client.GetAsync(url).Result)
+            {
+                contentDisposition = response.Content.Headers.ContentDisposition.ToString();
+                return response.Content.ReadAsByteArrayAsync().Result;
+            }
+        }
+
         public Page Login(string userName, string password)
         {
             var token = Get("/_admin/login").Field("__RequestVerificationToken");
