@@ -963,20 +963,20 @@ namespace GARNOLIA.DataBase
 
         private void UpdateItemsInFolder(ListData list, AllDataFolderInfo oldFolder, string newFolderName)
         {
-            // The new path is built from the old parent and the new name, and every live row whose
-            // Folder equals the old full path receives it in one update query.
-            var newFolder = new AllDataFolderInfo(oldFolder.ParentFolder, newFolderName);
+            // The new path is built from the old parent and the new name. Every live row, item or
+            // folder, whose Folder is the old full path or a path below it gets that start replaced
+            // by the new path in one update query.
+            var newFolder = new AllDataFolderInfo(newFolderName, oldFolder.ParentFolder);
             var query = new GetListItemsData();
 
-            query.QueryWhere = new List<SQLQueryWhereElement>
-            {
-                new SQLQueryWhereItem("Folder", oldFolder.FullFolder, SQLColumnType.String)
-            };
+            query.AddQueryWhereConditionAnd(new SQLQueryWhereItem("Folder", oldFolder.FullFolder, SQLColumnType.String));
+            query.AddQueryWhereConditionOr(new SQLQueryWhereItem("Folder", oldFolder.FullFolder.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]") + "/%", SQLColumnType.String, "LIKE"));
+            query.AddQueryWhereConditionAnd(new SQLQueryWhereItem("IsFolder", null, SQLColumnType.Bool, "IS NOT"));
 
             var items = GetListItems(list, query);
             foreach (var item in items.Rows)
             {
-                item["Folder"].Value = newFolder.FullFolder;
+                item["Folder"].Value = newFolder.FullFolder + ((string)item["Folder"].Value).Substring(oldFolder.FullFolder.Length);
             }
 
             UpdateListItems(items, list);

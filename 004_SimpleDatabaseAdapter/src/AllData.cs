@@ -1033,18 +1033,21 @@ namespace GARNOLIA.DataBase
             // The new full path keeps the old parent and swaps only the last name. For example, a
             // parent A with old name B and new name C moves rows from the path of B under A to the
             // path of C under A.
-            var newFolder = new AllDataFolderInfo(oldFolder.ParentFolder, newFolderName);
+            var newFolder = new AllDataFolderInfo(newFolderName, oldFolder.ParentFolder);
 
             GetListItemsData getData = new GetListItemsData();
-            // Only rows whose Folder equals the old full path exactly are selected, which means
-            // direct children. Each one gets its Folder set to the new full path, and all of them
-            // are written in one update query.
-            getData.QueryWhere = new List<SQLQueryWhereElement>() { new SQLQueryWhereItem("Folder", oldFolder.FullFolder, SQLColumnType.String, "=") };
+            // Rows filed under the old full path or under any folder below it are selected, items
+            // and folders alike (a condition on IsFolder keeps the query from leaving folders out).
+            // Each one gets the old path at the start of its Folder replaced by the new full path,
+            // and all of them are written in one update query.
+            getData.AddQueryWhereConditionAnd(new SQLQueryWhereItem("Folder", oldFolder.FullFolder, SQLColumnType.String, "="));
+            getData.AddQueryWhereConditionOr(new SQLQueryWhereItem("Folder", oldFolder.FullFolder.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]") + "/%", SQLColumnType.String, "LIKE"));
+            getData.AddQueryWhereConditionAnd(new SQLQueryWhereItem("IsFolder", null, SQLColumnType.Bool, "IS NOT"));
             var listValuesInFolder = this.GetListItems(list, getData);
             foreach (ListValueCollection itemAllDataCollection in listValuesInFolder.Rows)
             {
                 var folder = itemAllDataCollection["Folder"];
-                folder.Value = newFolder.FullFolder;
+                folder.Value = newFolder.FullFolder + ((String)folder.Value).Substring(oldFolder.FullFolder.Length);
             }
 
             this.UpdateListItems(listValuesInFolder, list);

@@ -16,7 +16,8 @@ namespace GARNOLIA.DataBase
 
             foreach (var p in result.Parameters)
             {
-                string value = GetEncodeValue(p.Value);
+                // Строки сравниваются с хранимыми (кодированными в HTML), остальные значения передаются со своим типом
+                object value = p.Value == null || p.Value is string ? GetEncodeValue(p.Value) : p.Value;
                 parameters.Add(new SqlParameter(p.Key, value));
             }
 

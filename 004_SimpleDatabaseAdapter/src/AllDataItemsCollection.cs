@@ -48,7 +48,7 @@ namespace GARNOLIA.DataBase
 
         public IEnumerator GetEnumerator()
         {
-            return this;
+            return Items.GetEnumerator();
         }
 
         #endregion

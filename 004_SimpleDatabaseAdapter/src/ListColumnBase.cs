@@ -59,7 +59,7 @@ namespace GARNOLIA.DataBase
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return StaticName == null ? 0 : StaticName.GetHashCode();
 		}
 	}
 }

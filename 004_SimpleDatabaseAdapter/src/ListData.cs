@@ -215,6 +215,9 @@ namespace GARNOLIA.DataBase
 			}
 			catch (Exception)
 			{
+				//Пустой список только у списка без колонок; непрочитанные колонки не должны быть перезаписаны
+				if (!String.IsNullOrEmpty(this.Columns))
+					throw;
 			}
 			return columnsList;
 		}

@@ -56,7 +56,7 @@ namespace GARNOLIA.DataBase
 
 		public System.Collections.IEnumerator GetEnumerator()
 		{
-			return this;
+			return new ListDataCollection(_dt, _Parent);
 		}
 
 		public bool MoveNext()

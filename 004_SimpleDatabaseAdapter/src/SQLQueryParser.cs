@@ -26,7 +26,7 @@ namespace GARNOLIA.DataBase
             XmlDocument queryWhereDoc = new XmlDocument();
             queryWhereDoc.XmlResolver = null;
             queryWhereDoc.LoadXml(queryWhereXML);
-            List<SQLQueryWhereElement> items = GetSQLQueryItems(queryWhereDoc.FirstChild);
+            List<SQLQueryWhereElement> items = GetSQLQueryItems(queryWhereDoc.DocumentElement);
             return items;
         }
 
@@ -54,7 +54,7 @@ namespace GARNOLIA.DataBase
             SQLQueryWhereCondition condition;
             SQLQueryWhereItems subItems;
 
-            foreach (XmlElement children in node.ChildNodes)
+            foreach (XmlElement children in node.ChildNodes.OfType<XmlElement>())
             {
                 if (children.Name.Equals("item", StringComparison.OrdinalIgnoreCase))
                 {
@@ -85,7 +85,7 @@ namespace GARNOLIA.DataBase
             };
 
 
-            foreach (XmlElement xmlElement in children.ChildNodes)
+            foreach (XmlElement xmlElement in children.ChildNodes.OfType<XmlElement>())
             {
                 if (xmlElement.Name.Equals("column", StringComparison.OrdinalIgnoreCase))
                 {

@@ -35,7 +35,7 @@ namespace GARNOLIA.DataBase
             }
             else if (type == SQLColumnType.Int || type == SQLColumnType.Float)
             {
-                string numberText = value.ToString();
+                string numberText = Convert.ToString(value, CultureInfo.InvariantCulture);
                 if (IsNumber(numberText))
                 {
                     if (encode)

@@ -53,7 +53,12 @@ namespace GARNOLIA.Tests
             list.Title = "Renamed";
             db.Lists.UpdateList(list);
             Assert.Equal("Renamed", db.Lists.GetList("books").Title);
-            Assert.Single(db.Lists.GetAllLists().Cast<ListData>());
+            var lists = db.Lists.GetAllLists();
+            foreach (ListData first in lists)
+            {
+                break;
+            }
+            Assert.Single(lists.Cast<ListData>());
 
             db.Lists.DeleteList(list.Id);
             Assert.Null(db.Lists.GetList("books"));
@@ -142,9 +147,13 @@ namespace GARNOLIA.Tests
             Assert.Equal("b", db.AllData.GetFoldersInFolder(list, "a").Rows.Single()["FolderName"].Value);
             Assert.Throws<Exception>(() => db.AllData.AddFolder(list, new AllDataFolderInfo("x", "missing")));
 
-            db.AllData.DeleteFolder(list, "a");
-            Assert.False(db.AllData.ContainsFolder(list, "a"));
-            Assert.False(db.AllData.ContainsFolder(list, "a/b"));
+            db.AllData.UpdateFolder(list, new AllDataFolderInfo("a"), "z");
+            Assert.True(db.AllData.ContainsFolder(list, "z/b"));
+            Assert.Equal("z/b", db.AllData.GetListItems(list).Rows.Single()["Folder"].Value);
+
+            db.AllData.DeleteFolder(list, "z");
+            Assert.False(db.AllData.ContainsFolder(list, "z"));
+            Assert.False(db.AllData.ContainsFolder(list, "z/b"));
             Assert.Empty(db.AllData.GetListItems(list).Rows);
         }
 
@@ -159,7 +168,12 @@ namespace GARNOLIA.Tests
             }
             long id = db.AllData.AddItem(new MainMenuData { ItemName = "News & more", ItemUrl = "/news", ParentItem = 3, Order = 20 });
 
-            Assert.Equal(12, db.AllData.GetItems(new SQLinq.SQLinq<MainMenuData>()).Count);
+            var items = db.AllData.GetItems(new SQLinq.SQLinq<MainMenuData>());
+            foreach (MainMenuData first in items)
+            {
+                break;
+            }
+            Assert.Equal(12, items.Cast<MainMenuData>().Count());
             string name = "news & MORE";
             var found = db.AllData.GetItems(new SQLinq.SQLinq<MainMenuData>().Where(x => x.ItemName == name && x.ItemUrl.Contains("new"))).Items.Single();
             Assert.Equal(id, found.Id);

@@ -89,6 +89,32 @@ namespace GARNOLIA.Tests
 
             Assert.Equal("[Id] = N'1' OR ([CreateDate] > N'2025-01-01 00:00:00' AND [name] < N'O&#39;Neil')", new GetListItemsData(where, order).QueryWhereStr);
             Assert.Equal("[Id], [CreateDate]", new GetListItemsData(where, order).QueryOrderStr);
+
+            where = ListDataWebPartDataLoader.ParseQueryWhere("<?xml version=\"1.0\"?><query><!-- first --><item><column>Id</column><compare>=</compare><value>1</value></item></query>");
+            Assert.Equal("[Id] = N'1'", new GetListItemsData(where, order).QueryWhereStr);
+        }
+
+        [Fact]
+        public void NumbersAreWrittenWithAPointWhateverTheCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+            try
+            {
+                Assert.Equal("[pages] = 1.5", new SQLQueryWhereItem("pages", 1.5, SQLColumnType.Float).ToSQL());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ColumnsThatCannotBeReadAreNotOverwritten()
+        {
+            var list = new ListData { Title = "Books", StaticName = "books", Columns = "<ArrayOfListColumnBase><ListColumnBase>" };
+            Assert.ThrowsAny<Exception>(() => list.AddColumn(new ListColumnBase { StaticName = "name", Title = "Name", Type = SQLColumnType.String }));
+            Assert.Equal("<ArrayOfListColumnBase><ListColumnBase>", list.Columns);
         }
 
         [Fact]
