@@ -173,6 +173,7 @@ namespace GARNOLIA
 
                 foreach (string key in Request.Form.AllKeys)
                     item[key].Value = Request.Form[key];
+                item["Id"].Value = intItemId;
 
                 documentLibrary.DataAdapter.AllData.UpdateListItem(item, list);
                 SiteCache.ResetAllCache();

@@ -137,6 +137,10 @@ namespace GARNOLIA
                 {
                     ModelState.AddModelError("", str);
                 }
+                ViewBag.DataBaseName = dataBaseName;
+                ViewBag.ListStaticName = listStaticName;
+                ViewBag.ListTitle = list.Title;
+                ViewBag.RootFolder = rootFolder;
                 return View(list.GetColumnsData());
             }
             row["Folder"].Value = rootFolder;
@@ -213,6 +217,7 @@ namespace GARNOLIA
             if (long.TryParse(itemId, out iId))
             {
                 ListValueCollection row = ListValuesHelper.ParseFormCollection(formCollection);
+                row["Id"].Value = iId;
                 List<string> errors = new List<string>();
                 bool isValid = FieldsValidation.IsValid(row, list, errors);
                 if (!isValid)
@@ -221,6 +226,10 @@ namespace GARNOLIA
                     {
                         ModelState.AddModelError("", str);
                     }
+                    ViewBag.DataBaseName = dataBaseName;
+                    ViewBag.List = list;
+                    ViewBag.ListStaticName = listStaticName;
+                    ViewBag.ListTitle = list.Title;
                     EditListItemModel viewRow =  EditListItemModel.Parse(row, list);
                     return View(viewRow);
                 }

@@ -69,6 +69,7 @@ namespace GARNOLIA
             if (!ModelState.IsValid)
                 return View(pageData);
 
+            pageData.StaticName = pageData.Title;
             bool isError = false;
 
             if (Pages.IsAdminUrl(pageData.URL))
@@ -95,7 +96,6 @@ namespace GARNOLIA
             
             ListDataWebPart.SetWebPartsIds(pageData);
 
-            pageData.StaticName = pageData.Title;
             pageData.Folder = rootFolder;
             long id = Pages.Add(pageData);
             

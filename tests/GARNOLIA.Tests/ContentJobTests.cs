@@ -47,6 +47,8 @@ namespace GARNOLIA.Tests
             var added = _Client.Post("/_admin/addpage?rootFolder=" + title, "Title", title, "StaticName", title, "URL", "/" + title);
             var editUrl = added.Location;
             Assert.Matches("^/_admin/editpage/[0-9]+$", editUrl);
+            // the static name is taken from the title, as the form without script posts it
+            Assert.Contains("Страница с таким именем уже существует.", Errors(_Client.Post("/_admin/addpage", "Title", title, "StaticName", "", "URL", "/" + title + "x")));
 
             var full = _Client.Get(editUrl + "?isFullEdit=1");
             Assert.Equal(editUrl, _Client.Post(editUrl + "?isFullEdit=1", "Id", full.Field("Id"), "StaticName", full.Field("StaticName"), "Folder", full.Field("Folder"),

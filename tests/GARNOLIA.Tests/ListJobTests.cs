@@ -103,6 +103,7 @@ namespace GARNOLIA.Tests
             string source = Uri.EscapeDataString(itemsUrl);
             Assert.Equal(itemsUrl, client.Post("/_admin/newfolder?listStaticName=" + list + "&rootFolder=&dataBaseName=UserDataLibrary&source=" + source, "folderName", "Sub").Location);
             string folderUrl = itemsUrl + "?rootFolder=Sub";
+            Assert.Contains("href=\"" + folderUrl + "\">Назад</a>", client.Post(addUrl + "?rootFolder=Sub", "cString", "inner", "cInt", "abc", "cBool", "false").Html);
             Assert.Equal(folderUrl, client.Post(addUrl + "?rootFolder=Sub", "cString", "inner", "cBool", "true", "cBool", "false").Location);
             Assert.Contains(">[Sub]</a>", client.Get(itemsUrl).Html);
             var folder = client.Get(folderUrl);
@@ -112,7 +113,9 @@ namespace GARNOLIA.Tests
             var view = client.Get("/_admin/list/viewitem/" + list + "/" + innerId).Html;
             Assert.Matches("<dt>cBool</dt>\\s*<dd>True</dd>", view);
             Assert.Equal("inner", client.Get("/_admin/list/edititem/" + list + "/" + innerId).Field("cString"));
-            Assert.Contains("введено не верно", client.Post("/_admin/list/edititem/" + list + "/" + innerId, "Id", innerId, "Folder", "Sub", "cInt", "1.5").Html);
+            var refusedEdit = client.Post("/_admin/list/edititem/" + list + "/" + innerId, "Id", innerId, "Folder", "Sub", "cInt", "1.5").Html;
+            Assert.Contains("введено не верно", refusedEdit);
+            Assert.Contains("href=\"" + folderUrl + "\">Назад</a>", refusedEdit);
             Assert.Equal(folderUrl, client.Post("/_admin/list/edititem/" + list + "/" + innerId,
                 "Id", innerId, "Folder", "Sub", "cString", "changed", "cInt", "7", "cBool", "false").Location);
             view = client.Get("/_admin/list/viewitem/" + list + "/" + innerId).Html;
@@ -179,7 +182,7 @@ namespace GARNOLIA.Tests
 
             string editUrl = "/_admin/files/edititem/" + library + "/" + id;
             Assert.Equal("hello.txt", client.Get(editUrl).Field("Name"));
-            Assert.Equal(filesUrl, client.Post(editUrl, "Id", id, "Folder", "", "Name", "hello.txt", "Description", "Описание файла").Location);
+            Assert.Equal(filesUrl, client.Post(editUrl, "Folder", "", "Name", "hello.txt", "Description", "Описание файла").Location);
             Assert.Contains("<td>Описание файла</td>", client.Get(filesUrl).Html);
 
             Assert.Equal(filesUrl, client.Post("/AdminFilesItems/DeleteItem", "dataBaseName", "", "listStaticName", library, "id", id, "rootFolder", "").Location);
