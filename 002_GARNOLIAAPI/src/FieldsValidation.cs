@@ -125,7 +125,7 @@ namespace GARNOLIA.API
 
         public static bool IsValidString(string obj, List<string> errors)
         {
-            bool result = obj.Length < GARNOLIA.DataBase.AllDataColumns.STRING_MAX_LENGTH;
+            bool result = obj.Length <= GARNOLIA.DataBase.AllDataColumns.STRING_MAX_LENGTH;
 
             if (!result)
             {
@@ -139,7 +139,7 @@ namespace GARNOLIA.API
 
         public static bool IsValidText(string obj, List<string> errors)
         {
-            bool result = obj.Length < GARNOLIA.DataBase.AllDataColumns.TEXT_MAX_LENGTH;
+            bool result = obj.Length <= GARNOLIA.DataBase.AllDataColumns.TEXT_MAX_LENGTH;
 
             if (!result)
             {

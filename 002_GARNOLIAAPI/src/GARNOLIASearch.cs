@@ -29,7 +29,7 @@ namespace GARNOLIA.API
         private static SQLinq<PageData> GetSearchQuery(string searchText)
         {
             var sqlinqQuery = new SQLinq<PageData>();
-            var words = searchText.Split(' ');
+            var words = searchText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var word in words)
             {
                 sqlinqQuery = sqlinqQuery.Where(x => x.Title.Contains(word)
@@ -93,7 +93,7 @@ namespace GARNOLIA.API
                 return false;
 
             text = HtmlRemoval.ClearHTMLTags(text);
-            var words = searchText.Split(' ');
+            var words = searchText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var word in words)
                 if (text.IndexOf(word, StringComparison.OrdinalIgnoreCase) != -1)
                     return true;
@@ -107,7 +107,7 @@ namespace GARNOLIA.API
                 return string.Empty;
 
             text = HtmlRemoval.ClearHTMLTags(text);
-            var words = searchText.Split(' ');
+            var words = searchText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             var firstCharIndex = 0;
             foreach (var word in words)
             {

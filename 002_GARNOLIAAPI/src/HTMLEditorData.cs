@@ -120,9 +120,9 @@ namespace GARNOLIA.API
 
         private void Init()
         {
-            // Next returns a non-negative int, so the Id is a string of decimal digits with no
-            // sign.
-            Id = new Random().Next().ToString();
+            // A new Guid's hash with the sign bit cleared is a non-negative int, so the Id is a
+            // string of decimal digits with no sign, different for editors made at the same time.
+            Id = (Guid.NewGuid().GetHashCode() & int.MaxValue).ToString();
             CSS = string.Empty;
             HTML = string.Empty;
             ScriptDir = string.Empty;

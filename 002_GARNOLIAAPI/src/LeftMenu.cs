@@ -12,15 +12,17 @@ namespace GARNOLIA.API
         public static LeftMenuModel GetLeftMenuMain()
         {
             LeftMenuModel result;
-            if (!SiteCache.TryGetFromCache<LeftMenuModel>("LeftMenuModel", out result))
+            // меню с системными библиотеками и без них кэшируются отдельно
+            string cacheKey = "LeftMenuModel" + Users.HasCurrentUserAccessEditDataBase("SystemDocumentLibrary");
+            if (!SiteCache.TryGetFromCache<LeftMenuModel>(cacheKey, out result))
             {
                 result = LoadFromDataBase();
-                SiteCache.SetToCache<LeftMenuModel>("LeftMenuModel",
+                SiteCache.SetToCache<LeftMenuModel>(cacheKey,
                     result, GARNOLIAAPIConsts.CACHE_TIME);
             }
             else
             {
-                result.CurrentElement = URLsBuilder.GetCurrentElementData();
+                result = new LeftMenuModel { Items = result.Items, CurrentElement = URLsBuilder.GetCurrentElementData() };
             }
             return result;
         }

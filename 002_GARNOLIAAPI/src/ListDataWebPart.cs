@@ -616,7 +616,8 @@ namespace GARNOLIA.API
             for (int i = 0; i < allWebParts.Length; i++)
             {
                 int index = html.IndexOf(allWebParts[i]);
-                html = html.Replace(allWebParts[i], allWebPartsHTML[i]);
+                if (index >= 0)
+                    html = html.Remove(index, allWebParts[i].Length).Insert(index, allWebPartsHTML[i]);
             }
 
             return html;
@@ -649,7 +650,7 @@ namespace GARNOLIA.API
 
                 object value = HttpContext.Current.Cache[antiSpamName];
 
-                HttpContext.Current.Cache[antiSpamName] = string.Empty;
+                HttpContext.Current.Cache.Remove(antiSpamName);
 
                 if (value == null)
                 {

@@ -186,6 +186,7 @@ namespace GARNOLIA.API
                 , string.Format(settingsPattern, "databasename", databasename)
                 , string.Format(settingsPattern, "isdocumentlibrary", isDocumentLibrary)
                 , string.Format(settingsPattern, "itemsinpage", itemsinpage)
+                , string.Format(settingsPattern, "query", queryWhere)
                 , string.Format(settingsPattern, "orderby", orderBy) });
             return settings;
         }

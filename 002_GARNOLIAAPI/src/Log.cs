@@ -257,7 +257,7 @@ namespace GARNOLIA.API
         {
             public static string[] Search(string dir, string searchText, int maxLogFiles)
             {
-                var logFiles = GetLogsFiles(dir);
+                var logFiles = GetLogsFiles(dir, maxLogFiles);
                 var logsLines = SearchInFiles(searchText, logFiles);
                 return logsLines;
             }
@@ -279,7 +279,7 @@ namespace GARNOLIA.API
                 return results.ToArray();
             }
 
-            private static List<FileInfo> GetLogsFiles(string dir)
+            private static List<FileInfo> GetLogsFiles(string dir, int maxLogFiles)
             {
                 var logFilesPath = Directory.GetFiles(dir);
                 var backupLogFilesPath = new List<string>();
@@ -295,7 +295,7 @@ namespace GARNOLIA.API
                     logFiles.Add(new FileInfo(backupLogFile));
                 }
 
-                logFiles = logFiles.OrderBy(x => x.LastAccessTime).Take(3).ToList();
+                logFiles = logFiles.OrderByDescending(x => x.LastWriteTime).Take(maxLogFiles).OrderBy(x => x.LastWriteTime).ToList();
                 return logFiles;
             }
 

@@ -695,16 +695,17 @@ namespace GARNOLIA.API
             {
                 File.Delete(tempFilePath);
             }
-            var fileStream = new FileStream(tempFilePath, FileMode.Create, FileAccess.Write);
-            int readBlockSize = 256;
-            var buffer = new byte[readBlockSize];
-            int readed = file.Read(buffer, 0, readBlockSize);
-            while (readed > 0)
+            using (var fileStream = new FileStream(tempFilePath, FileMode.Create, FileAccess.Write))
             {
-                fileStream.Write(buffer, 0, readed);
-                readed = file.Read(buffer, 0, readBlockSize);
+                int readBlockSize = 256;
+                var buffer = new byte[readBlockSize];
+                int readed = file.Read(buffer, 0, readBlockSize);
+                while (readed > 0)
+                {
+                    fileStream.Write(buffer, 0, readed);
+                    readed = file.Read(buffer, 0, readBlockSize);
+                }
             }
-            fileStream.Close();
             return tempFilePath;
         }
         /// <summary>
@@ -1059,7 +1060,7 @@ namespace GARNOLIA.API
             string patternName = file.Name;
             if (!string.IsNullOrEmpty(file.Extension))
             {
-                patternName = patternName.Replace(file.Extension, string.Empty);
+                patternName = patternName.Substring(0, patternName.Length - file.Extension.Length);
             }
             return patternName;
         }

@@ -10,7 +10,7 @@ namespace GARNOLIA.API
 {
     public class Resources
     {
-        private static Dictionary<string, Dictionary<string,string>> ResourcesDictionary = new Dictionary<string, Dictionary<string, string>>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<string, Dictionary<string,string>> ResourcesDictionary = new System.Collections.Concurrent.ConcurrentDictionary<string, Dictionary<string, string>>();
 
         private static string _ResourcesDir;
         private static string _ResourcesStartFileName;

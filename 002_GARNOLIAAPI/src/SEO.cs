@@ -72,7 +72,7 @@ namespace GARNOLIA.API
                 foreach (PageData page in pages)
                 {
                     sb.AppendLine(string.Format("  <url>\r\n        <loc>{0}</loc>\r\n        <lastmod>{1}</lastmod>\r\n        <changefreq>{2}</changefreq>\r\n        <priority>{3}</priority>\r\n    </url>",
-                        GetTrueUrl(string.Format("{0}/{1}", hostName.TrimEnd('/'), page.URL.TrimStart('/'))),
+                        System.Security.SecurityElement.Escape(GetTrueUrl(string.Format("{0}/{1}", hostName.TrimEnd('/'), page.URL.TrimStart('/')))),
                         GetSitemapDate(page.ModifyDate),
                         "weekly",
                         "0.5"));

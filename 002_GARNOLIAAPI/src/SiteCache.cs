@@ -27,7 +27,7 @@ namespace GARNOLIA.API
             if (HttpContext.Current != null)
             {
                 CacheDependency dependency = GetCacheDependency();
-                HttpContext.Current.Cache.Add(key, obj, dependency, Cache.NoAbsoluteExpiration,
+                HttpContext.Current.Cache.Insert(key, obj, dependency, Cache.NoAbsoluteExpiration,
                     cacheTime, CacheItemPriority.Normal, null);
             }
         }

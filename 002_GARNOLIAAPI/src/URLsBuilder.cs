@@ -141,7 +141,7 @@ namespace GARNOLIA.API
                     url += "&";
                 }
 
-                rootFolder = HttpUtility.UrlPathEncode(rootFolder);
+                rootFolder = Uri.EscapeDataString(rootFolder).Replace("%2F", "/");
                 url += string.Format(URL_ROOT_FOLDER_PATTERN, rootFolder);
             }
 
@@ -210,7 +210,7 @@ namespace GARNOLIA.API
 
         public static string GetNewFolderUrl(string listName, string dataBaseName, string rootFolder, string source)
         {
-            string result = string.Format(URL_NEW_FOLDER_PATTERN, URL_NEW_FOLDER_PATH, listName, rootFolder);
+            string result = string.Format(URL_NEW_FOLDER_PATTERN, URL_NEW_FOLDER_PATH, HttpUtility.UrlEncode(listName), HttpUtility.UrlEncode(rootFolder));
 
             result = GetDataBaseQuery(dataBaseName, result);
             result = GetSourceQuery(source, result);

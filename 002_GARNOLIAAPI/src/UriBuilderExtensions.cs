@@ -46,7 +46,7 @@ namespace GARNOLIA.API
 
             string newQuery = query.AsKeyValuePairs()
                 .ToConcatenatedString(pair =>
-                    pair.Key == null ? pair.Value : pair.Key + "=" + HttpUtility.UrlEncode(pair.Value), "&");
+                    pair.Key == null ? HttpUtility.UrlEncode(pair.Value) : HttpUtility.UrlEncode(pair.Key) + "=" + HttpUtility.UrlEncode(pair.Value), "&");
 
             uri.Query = newQuery;
 
@@ -64,7 +64,10 @@ namespace GARNOLIA.API
         {
             foreach (string key in collection.AllKeys)
             {
-                yield return new KeyValuePair<string, string>(key, collection.Get(key));
+                foreach (string value in collection.GetValues(key))
+                {
+                    yield return new KeyValuePair<string, string>(key, value);
+                }
             }
         }
 

@@ -42,7 +42,7 @@ namespace GARNOLIA.API
 		}
 		public static bool HasAccess(string userName, string url)
 		{
-			if (GARNOLIAAPIConsts.SA_ROUTES.Where(x => x.URL == url).Count() > 0 &&
+			if (GARNOLIAAPIConsts.SA_ROUTES.Where(x => string.Equals(x.URL, url, StringComparison.OrdinalIgnoreCase)).Count() > 0 &&
 				userName != "sa")
 				return false;
 
@@ -83,7 +83,7 @@ namespace GARNOLIA.API
 		{
 			CurrentDatabase.DataAdapter.Lists.CheckList<UserData>();
 			if (!ContainsSAUser())
-				AddSAUser("sa", string.Empty);		
+				AddSAUser(Guid.NewGuid().ToString(), string.Empty);		
 		}
 		public static UserData[] GetAll()
 		{
@@ -125,8 +125,8 @@ namespace GARNOLIA.API
 				item.Password = GetSHA1Password(password);
 				item.Email = email;
 				var result = CurrentDatabase.DataAdapter.AllData.AddItem(item);
-				MailSender.Send(item.Email, "Add new user", string.Format("New user '{0}' was added successful. Password: {1}",
-						item.UserName, password));
+				MailSender.Send(item.Email, "Add new user", string.Format("New user '{0}' was added successful.",
+						item.UserName));
 				return result;
 			}
 			throw new Exception("Item already added");
@@ -142,8 +142,8 @@ namespace GARNOLIA.API
 			var item = Get(userName);
 			item.Password = GetSHA1Password(password);
 			CurrentDatabase.DataAdapter.AllData.UpdateItem(item);
-			MailSender.Send(item.Email, "Change password", string.Format("Password change successful for user '{0}'. New password: {1}",
-					item.UserName, password));
+			MailSender.Send(item.Email, "Change password", string.Format("Password change successful for user '{0}'.",
+					item.UserName));
 		}
 		public static void Delete(long id)
 		{

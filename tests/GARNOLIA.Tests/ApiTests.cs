@@ -59,6 +59,7 @@ namespace GARNOLIA.Tests
         public void UsersAreAddedCheckedChangedAndDeleted()
         {
             Assert.True(Users.ContainsSAUser());
+            Assert.False(Users.IsTrueCredentials("sa", "sa"));
             string name = NewName();
             long id = Users.Add(name, "пароль1", "u@example.com");
             Assert.Equal("Item already added", Assert.Throws<Exception>(() => Users.Add(name, "x", "x@example.com")).Message);
@@ -180,6 +181,24 @@ namespace GARNOLIA.Tests
             Assert.Contains(newId, deleted);
             Assert.False(File.Exists(files.Single(x => x.Id == oldId).FilePath));
             Assert.True(File.Exists(files.Single(x => x.Id == newId).FilePath));
+        }
+
+        [Fact]
+        public void LogSearchReadsTheNewestLogFiles()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), NewName());
+            Directory.CreateDirectory(dir);
+            for (int i = 1; i <= 3; i++)
+            {
+                string backup = Path.Combine(dir, "log." + i + ".txt");
+                File.WriteAllText(backup, "old line\n");
+                File.SetLastWriteTime(backup, DateTime.Now.AddDays(-i));
+                File.SetLastAccessTime(backup, DateTime.Now.AddDays(-i));
+            }
+            File.WriteAllText(Path.Combine(dir, "log.txt"), "current line\n");
+            Log.Init(new LogSettings { FileName = Path.Combine(dir, "log.txt"), FileSize = 5242880L, FilesCount = 100 });
+
+            Assert.Equal(new[] { "current line" }, Log.GetLogs("current"));
         }
 
         [Fact]

@@ -168,7 +168,10 @@ namespace GARNOLIA.Tests
             sa.Post("/_admin/edituser/" + id, "UserName", user, "Email", user + "@example.org");
             Assert.Contains(user + "@example.org", sa.Get("/_admin/viewuser/" + id).Html);
             Assert.Equal("/_admin/users", sa.Post("/_admin/edituserpassword/" + id, "UserName", user, "NewPassword", "p3", "NewPasswordConfirm", "p3").Location);
-            Assert.Contains(Directory.GetFiles("/tmp/garnolia-mail", "*.eml"), f => File.ReadAllText(f).Contains("user '" + user + "'. New password: p3"));
+            var mails = Directory.GetFiles("/tmp/garnolia-mail", "*.eml").Select(File.ReadAllText).Where(x => x.Contains("'" + user + "'")).ToArray();
+            Assert.Contains(mails, x => x.Contains("New user '" + user + "' was added successful."));
+            Assert.Contains(mails, x => x.Contains("Password change successful for user '" + user + "'."));
+            Assert.DoesNotContain(mails, x => x.Contains("assword: p"));
 
             var client = new SiteClient();
             Assert.Contains("Не правильно введены", client.Login(user, "p1").Html);
@@ -188,6 +191,10 @@ namespace GARNOLIA.Tests
 
             Assert.Equal("/accessdenied", client.Get("/_admin/users").Location);
             Assert.Equal("/accessdenied", client.Get("/_admin/documents?dataBaseName=SystemDocumentLibrary").Location);
+            // the left menu sa sees first, with the system library, is not the one the user gets
+            sa.Post("/_admin/addlist", "Title", NewName("menulist"));
+            Assert.Contains("allitems/SystemDocuments?dataBaseName=SystemDocumentLibrary", sa.Get("/_admin/pages").Html);
+            Assert.DoesNotContain("allitems/SystemDocuments?dataBaseName=SystemDocumentLibrary", client.Get("/_admin/pages").Html);
             Assert.Equal(200, client.Get("/_admin/cart").Status);
             Assert.Equal(200, sa.Get("/_admin/users").Status);
         }

@@ -92,6 +92,7 @@ namespace GARNOLIA.Tests
             Assert.Contains("<a href=\"" + url + "\">", byContent);
             Assert.Contains("Текст " + contentWord, byContent);
             Assert.Contains("Ничего не найдено.", new SiteClient().Get("/search?searchText=" + titleWord + "x").Html);
+            Assert.Contains("Ничего не найдено.", new SiteClient().Get("/search?searchText=%20%20").Html);
         }
 
         [Fact]
