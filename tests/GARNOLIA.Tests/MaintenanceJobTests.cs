@@ -190,6 +190,7 @@ namespace GARNOLIA.Tests
             var client = SiteClient.LoggedIn(user, "p1");
 
             Assert.Equal("/accessdenied", client.Get("/_admin/users").Location);
+            Assert.Equal("/accessdenied", client.Get("/AdminUsers/Index").Location);
             Assert.Equal("/accessdenied", client.Get("/_admin/documents?dataBaseName=SystemDocumentLibrary").Location);
             // the left menu sa sees first, with the system library, is not the one the user gets
             sa.Post("/_admin/addlist", "Title", NewName("menulist"));
