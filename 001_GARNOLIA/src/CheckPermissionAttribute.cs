@@ -18,8 +18,7 @@ namespace GARNOLIA
             var saRoute = GARNOLIAAPIConsts.SA_ROUTES.FirstOrDefault(x =>
                 string.Equals((string)new RouteValueDictionary(x.Defaults)["Controller"], action.ControllerDescriptor.ControllerName, StringComparison.OrdinalIgnoreCase) &&
                 string.Equals((string)new RouteValueDictionary(x.Defaults)["Action"], action.ActionName, StringComparison.OrdinalIgnoreCase));
-            var route = filterContext.RouteData.Route as Route;
-            string url = saRoute != null ? saRoute.URL : route != null ? "/" + route.Url : filterContext.HttpContext.Request.Url.AbsolutePath;
+            string url = saRoute != null ? saRoute.URL : filterContext.HttpContext.Request.Url.AbsolutePath;
             if (!Users.HasAccess(filterContext.HttpContext.User.Identity.Name, url))
             {
                 filterContext.Result = new RedirectResult(URLsBuilder.URL_ACCESS_DENIED);
