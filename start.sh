@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds GARNOLIA if needed and starts it on 127.0.0.1 (see scripts/site.sh for the ports).
-# The site runs from a copy of its root 001_GARNOLIA/src in .run/site, which keeps the site's own data
+# The site runs from a copy of its root GARNOLIA/ in .run/site, which keeps the site's own data
 # (settings, install.lock, logs, files) between starts; the stand-in keeps its data in .run/sqlserver.db.
 # ./start.sh stop stops it.
 . "$(dirname "$0")/scripts/site.sh"

@@ -11,7 +11,7 @@ RUN_DIR=${RUN_DIR:-$TOP/.run}
 
 build_all() {
   dotnet build -nologo -v q "$TOP/stubs/SqlServer/SqlServer.csproj" -c Release >"$RUN_DIR/build.log" 2>&1 &&
-  dotnet build -nologo -v q "$TOP/001_GARNOLIA/src/GARNOLIA.csproj" >>"$RUN_DIR/build.log" 2>&1 ||
+  dotnet build -nologo -v q "$TOP/GARNOLIA/GARNOLIA.csproj" >>"$RUN_DIR/build.log" 2>&1 ||
   { cat "$RUN_DIR/build.log"; return 1; }
 }
 
@@ -22,7 +22,7 @@ sync_site() {
   local dest=$1 settings=App_Data/SiteConfig.xml
   [ -f "$dest/$settings" ] && cp "$dest/$settings" "$dest/$settings.keep"
   mkdir -p "$dest"
-  cp -r "$TOP/001_GARNOLIA/src/." "$dest/"
+  cp -r "$TOP/GARNOLIA/." "$dest/"
   rm -rf "$dest/obj"
   [ -f "$dest/$settings.keep" ] && mv "$dest/$settings.keep" "$dest/$settings"
   return 0
