@@ -10,9 +10,7 @@ namespace GARNOLIA
     {
         public ActionResult Index()
         {
-            var mainData = MainMenu.GetAll();
-            var data = ShowMenuData.BuildShowMenuData(mainData);
-            return View(data);
+            return View(ShowMenuData.BuildShowMenuData(MainMenu.GetAll()));
         }
 
         [HttpPost]
@@ -69,9 +67,7 @@ namespace GARNOLIA
 
         public ActionResult ShowAdditionalMenu()
         {
-            var mainData = AdditionalMenu.GetAll();
-            var data = ShowMenuData.BuildShowMenuData(mainData);
-            return View(data);
+            return View(ShowMenuData.BuildShowMenuData(AdditionalMenu.GetAll()));
         }
 
         public ActionResult AddAdditionalMenuItem()
@@ -115,14 +111,12 @@ namespace GARNOLIA
 
         private SelectListItem[] GetSelectListMainMenuItems(long itemId)
         {
-            var menudata = MainMenu.GetAll();
-           return GetSelectLisItems(menudata, itemId);
+            return GetSelectLisItems(MainMenu.GetAll(), itemId);
         }
 
         private SelectListItem[] GetSelectListAdditionalMenuItems(long itemId)
         {
-            var menudata = AdditionalMenu.GetAll();
-            return GetSelectLisItems(menudata, itemId);
+            return GetSelectLisItems(AdditionalMenu.GetAll(), itemId);
         }
 
         private SelectListItem[] GetSelectLisItems(IMenuData[] items, long itemId)
