@@ -21,9 +21,7 @@ namespace GARNOLIA
         /// </summary>
         public ActionResult Index()
         {
-            string[] sitepatterns = Patterns.GetAllPatterns();
-
-            return View(sitepatterns);
+            return View(Patterns.GetAllPatterns());
         }
 
         /// <summary>
@@ -32,9 +30,7 @@ namespace GARNOLIA
         /// </summary>
         public ActionResult AddPattern()
         {
-            CreateSitePatternModel model = Patterns.GetFullSiteData();
-
-            return View(model);
+            return View(Patterns.GetFullSiteData());
         }
 
         [HttpPost]
@@ -47,9 +43,7 @@ namespace GARNOLIA
             if(!ModelState.IsValid)
                 return View(model);
 
-            CreateSitePatternData data = model.GetSitePatternData();
-
-            Patterns.CreateSitePattern(data);
+            Patterns.CreateSitePattern(model.GetSitePatternData());
 
             return SiteUtilites.GetRedirect("/_admin/patterns");
         }
@@ -91,9 +85,7 @@ namespace GARNOLIA
         public ActionResult RestoreFromPattern()
         {
             RestoreSitePatternModel model = new RestoreSitePatternModel();
-            string[] patterns = Patterns.GetAllPatterns();
-
-            model.SetSitePatternsNames(patterns);
+            model.SetSitePatternsNames(Patterns.GetAllPatterns());
 
             return View(model);
         }
@@ -105,9 +97,7 @@ namespace GARNOLIA
         /// </summary>
         public ActionResult RestoreFromPattern(RestoreSitePatternModel model, HttpPostedFileBase file)
         {
-            string[] patterns = Patterns.GetAllPatterns();
-
-            model.SetSitePatternsNames(patterns);
+            model.SetSitePatternsNames(Patterns.GetAllPatterns());
 
             if (ModelState.IsValid)
             {
