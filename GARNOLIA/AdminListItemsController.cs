@@ -77,8 +77,7 @@ namespace GARNOLIA
                 if (row != null)
                 {
                     ViewBag.RootFolder = row["Folder"];
-                    ViewListItemModel viewRow = ViewListItemModel.Parse(row, list);
-                    return View(viewRow);
+                    return View(ViewListItemModel.Parse(row, list));
                 }
                 else
                     throw new Exception("Элемент не найден");
@@ -130,8 +129,7 @@ namespace GARNOLIA
             ListValueCollection row = ListValuesHelper.ParseFormCollection(formCollection);
 
             List<string> errors = new List<string>();
-            bool isValid = FieldsValidation.IsValid(row, list, errors);
-            if (!isValid)
+            if (!FieldsValidation.IsValid(row, list, errors))
             {
                 foreach (string str in errors)
                 {
@@ -193,8 +191,7 @@ namespace GARNOLIA
                 ListValueCollection row = dataLibraryAccess.DataAdapter.AllData.GetListItem(list, iId);
                 if (row != null)
                 {
-                    EditListItemModel viewRow = EditListItemModel.Parse(row, list);
-                    return View(viewRow);
+                    return View(EditListItemModel.Parse(row, list));
                 }
                 else
                     throw new Exception("Элемент не найден");
@@ -219,8 +216,7 @@ namespace GARNOLIA
                 ListValueCollection row = ListValuesHelper.ParseFormCollection(formCollection);
                 row["Id"].Value = iId;
                 List<string> errors = new List<string>();
-                bool isValid = FieldsValidation.IsValid(row, list, errors);
-                if (!isValid)
+                if (!FieldsValidation.IsValid(row, list, errors))
                 {
                     foreach (string str in errors)
                     {
@@ -230,8 +226,7 @@ namespace GARNOLIA
                     ViewBag.List = list;
                     ViewBag.ListStaticName = listStaticName;
                     ViewBag.ListTitle = list.Title;
-                    EditListItemModel viewRow =  EditListItemModel.Parse(row, list);
-                    return View(viewRow);
+                    return View(EditListItemModel.Parse(row, list));
                 }
 
                 rootfolder = row["Folder"].Value.ToString();
