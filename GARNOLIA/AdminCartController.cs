@@ -56,8 +56,7 @@ namespace GARNOLIA
             ViewBag.DeletedPages = deletedPages;
 
             //Проверяем, есть ли что нибудь в корзине
-            var isEmptyCart = deletedLists.Count == 0 && deletedDocumentLibraries.Count == 0 && deletedListItems.Length == 0 && deletedDocuments.Length == 0 && deletedPages.DeletedItems.Rows.Count == 0;
-            ViewBag.IsEmptyCart = isEmptyCart;
+            ViewBag.IsEmptyCart = deletedLists.Count == 0 && deletedDocumentLibraries.Count == 0 && deletedListItems.Length == 0 && deletedDocuments.Length == 0 && deletedPages.DeletedItems.Rows.Count == 0;
 
             return View();
         }

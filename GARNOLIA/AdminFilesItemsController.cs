@@ -144,9 +144,7 @@ namespace GARNOLIA
                 ListValueCollection item = documentLibrary.DataAdapter.AllData.GetListItem(list, intItemId);
                 if (item != null)
                 {
-                    EditListItemModel model = EditListItemModel.Parse(item, list);
-
-                    return View(model);
+                    return View(EditListItemModel.Parse(item, list));
                 }
                 else throw new Exception("Элемент не найден");
             }

@@ -26,9 +26,7 @@ namespace GARNOLIA
         {
             ViewBag.DataBaseName = dataBaseName;
 
-            ListDataModel model = new ListDataModel();
-
-            return View(model);
+            return View(new ListDataModel());
         }
 
         [CheckAccessEditDataBase("dataBaseName")]

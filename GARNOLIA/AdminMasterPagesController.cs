@@ -13,8 +13,7 @@ namespace GARNOLIA
         {
             ViewBag.HTMLEditorScriptsDir = HTMLEditor.GetHTMLEditorScriptDir();
             ViewBag.HTMLEditorCSS = SiteConfig.CurrentSiteConfigsFromFile.HTMLEditorCSS;
-            var pageData = MasterPageMainContent.Current;
-            return View(pageData);
+            return View(MasterPageMainContent.Current);
         }
 
         [HttpPost]

@@ -101,8 +101,7 @@ namespace GARNOLIA
         
 		public ActionResult ViewUser(long userId)
 		{
-			var user = Users.Get(userId);
-			return View(user);
+			return View(Users.Get(userId));
 		}
 		#endregion
 

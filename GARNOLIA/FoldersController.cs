@@ -13,8 +13,7 @@ namespace GARNOLIA
         [CheckAccessEditDataBase("dataBaseName")]
         public ActionResult AddFolder(string dataBaseName, string source)
         {
-            string backUrl = !String.IsNullOrEmpty(source) ? HttpUtility.UrlDecode(source) : "/_admin";
-            ViewBag.Source = backUrl;
+            ViewBag.Source = !String.IsNullOrEmpty(source) ? HttpUtility.UrlDecode(source) : "/_admin";
 
             return View(String.Empty);
         }

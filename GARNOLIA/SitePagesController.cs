@@ -30,9 +30,7 @@ namespace GARNOLIA
             Session["SitePages"] = true;
 
             ParsePageHTMLData data = new ParsePageHTMLData() { WebPartsPages = ListDataWebPartHelper.GetWebPartPages(Request.QueryString) };
-            ViewPageDataModel model = ListDataWebPart.ParsePageHTML(MasterPageMainContent.Current, page, data);
-
-            return View(model);
+            return View(ListDataWebPart.ParsePageHTML(MasterPageMainContent.Current, page, data));
         }
 
         [HttpPost]
