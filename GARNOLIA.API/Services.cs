@@ -85,9 +85,9 @@ namespace GARNOLIA.API
 
         private static void CheckDataBasesData(IDataLibraryAccess[] allDataBaseData, TimeSpan expiredTimeSpan)
         {
-            foreach (IDataLibraryAccess list in allDataBaseData)
+            foreach (IDataLibraryAccess library in allDataBaseData)
             {
-                list.DataAdapter.AllData.CheckAllDataItems(expiredTimeSpan);
+                library.DataAdapter.AllData.CheckAllDataItems(expiredTimeSpan);
             }
         }
 
