@@ -19,17 +19,17 @@ namespace GARNOLIA.API
             Func<T, string> stringSelector, string separator)
         {
             var sb = new StringBuilder();
-            bool first = false;
+            bool notFirst = false;
 
             foreach (T item in source)
             {
-                if (first)
+                if (notFirst)
                 {
                     sb.Append(separator);
                 }
 
                 sb.Append(stringSelector(item));
-                first = true;
+                notFirst = true;
             }
 
             return sb.ToString();
