@@ -548,15 +548,15 @@ namespace GARNOLIA.API
         public static ElementData GetCurrentElementData()
         {
             Uri currentUri = HttpContext.Current.Request.Url;
-            RouteData rd = RouteInfo.GetRouteData(currentUri);
+            RouteData routeData = RouteInfo.GetRouteData(currentUri);
 
             NameValueCollection currentUriQuery = HttpUtility.ParseQueryString(currentUri.Query);
 
             ElementData result = new ElementData();
             result.DataBaseName = currentUriQuery["dataBaseName"];
-            result.ListName = rd.Values["listStaticName"] != null ? rd.Values["listStaticName"].ToString() : currentUriQuery["listStaticName"];
+            result.ListName = routeData.Values["listStaticName"] != null ? routeData.Values["listStaticName"].ToString() : currentUriQuery["listStaticName"];
             result.RootFolder = currentUriQuery["rootFolder"];
-            result.ItemId = rd.Values["itemId"] != null ? rd.Values["itemId"].ToString() : string.Empty;
+            result.ItemId = routeData.Values["itemId"] != null ? routeData.Values["itemId"].ToString() : string.Empty;
                        
 
             if (currentUri.AbsolutePath.StartsWith("/_admin/siteimages") || currentUri.AbsolutePath.StartsWith("/_admin/siteimages/additem"))
