@@ -39,8 +39,8 @@ namespace GARNOLIA.API
 		/// <returns>Массив <c>SiteFilesData</c> с информацией обо всех файлов корня.</returns>
 		public static SiteFilesData[] GetAll ()
 		{
-			AllDataItemsCollection<SiteFilesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData> (new SQLinq.SQLinq<SiteFilesData> (), null);
-			return c.Cast<SiteFilesData> ().ToArray ();
+			AllDataItemsCollection<SiteFilesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData> (new SQLinq.SQLinq<SiteFilesData> (), null);
+			return items.Cast<SiteFilesData> ().ToArray ();
 		}
 
 		/// <summary>
@@ -50,8 +50,8 @@ namespace GARNOLIA.API
 		/// <param name="rootFolder">Папка файлы которой нужно получить.</param>
 		public static SiteFilesData[] GetAll (string rootFolder)
 		{
-			AllDataItemsCollection<SiteFilesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData> (new SQLinq.SQLinq<SiteFilesData> ().Where (x => x.Folder == rootFolder));
-			return c.Cast<SiteFilesData> ().ToArray ();
+			AllDataItemsCollection<SiteFilesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData> (new SQLinq.SQLinq<SiteFilesData> ().Where (x => x.Folder == rootFolder));
+			return items.Cast<SiteFilesData> ().ToArray ();
 		}
 
 		/// <summary>
@@ -131,8 +131,8 @@ namespace GARNOLIA.API
 		/// <param name="getData">Данные запроса.</param>
 		public static SiteFilesData[] Get(GetListItemsData getData)
 		{
-			AllDataItemsCollection<SiteFilesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData>(new SQLinq.SQLinq<SiteFilesData>(), getData);
-			return c.Cast<SiteFilesData>().ToArray();
+			AllDataItemsCollection<SiteFilesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData>(new SQLinq.SQLinq<SiteFilesData>(), getData);
+			return items.Cast<SiteFilesData>().ToArray();
 		}
 
 		/// <summary>
@@ -143,8 +143,8 @@ namespace GARNOLIA.API
 		/// <param name="rootFolder">Папа файлы которой нужно получить.</param>
 		public static SiteFilesData[] Get(GetListItemsData getData, string rootFolder)
 		{
-			AllDataItemsCollection<SiteFilesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData>(new SQLinq.SQLinq<SiteFilesData>().Where(x => x.Folder == rootFolder), getData);
-			return c.Cast<SiteFilesData>().ToArray();
+			AllDataItemsCollection<SiteFilesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteFilesData>(new SQLinq.SQLinq<SiteFilesData>().Where(x => x.Folder == rootFolder), getData);
+			return items.Cast<SiteFilesData>().ToArray();
 		}
 
 		/// <summary>

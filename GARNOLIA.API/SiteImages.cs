@@ -39,8 +39,8 @@ namespace GARNOLIA.API
 		/// <returns>Массив <c>SiteImagesData</c> с информацией обо всех изображениях корня.</returns>
 		public static SiteImagesData[] GetAll ()
 		{
-			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> (), null);
-			return c.Cast<SiteImagesData> ().ToArray ();
+			AllDataItemsCollection<SiteImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> (), null);
+			return items.Cast<SiteImagesData> ().ToArray ();
 		}
 
 		/// <summary>
@@ -50,8 +50,8 @@ namespace GARNOLIA.API
 		/// <param name="rootFolder">Папка изображения которой нужно получить.</param>
 		public static SiteImagesData[] GetAll (string rootFolder)
 		{
-			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> ().Where (x => x.Folder == rootFolder));
-			return c.Cast<SiteImagesData> ().ToArray ();
+			AllDataItemsCollection<SiteImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData> (new SQLinq.SQLinq<SiteImagesData> ().Where (x => x.Folder == rootFolder));
+			return items.Cast<SiteImagesData> ().ToArray ();
 		}
 
 		/// <summary>
@@ -131,8 +131,8 @@ namespace GARNOLIA.API
 		/// <param name="getData">Данные запроса.</param>
 		public static SiteImagesData[] Get(GetListItemsData getData)
 		{
-			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData>(new SQLinq.SQLinq<SiteImagesData>(), getData);
-			return c.Cast<SiteImagesData>().ToArray();
+			AllDataItemsCollection<SiteImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData>(new SQLinq.SQLinq<SiteImagesData>(), getData);
+			return items.Cast<SiteImagesData>().ToArray();
 		}
 		
 		/// <summary>
@@ -143,8 +143,8 @@ namespace GARNOLIA.API
 		/// <param name="rootFolder">Папа файлы которой нужно получить.</param>
 		public static SiteImagesData[] Get(GetListItemsData getData, string rootFolder)
 		{
-			AllDataItemsCollection<SiteImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData>(new SQLinq.SQLinq<SiteImagesData>().Where(x => x.Folder == rootFolder), getData);
-			return c.Cast<SiteImagesData>().ToArray();
+			AllDataItemsCollection<SiteImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SiteImagesData>(new SQLinq.SQLinq<SiteImagesData>().Where(x => x.Folder == rootFolder), getData);
+			return items.Cast<SiteImagesData>().ToArray();
 		}
 
 		/// <summary>

@@ -36,8 +36,8 @@ namespace GARNOLIA.API
         /// <returns>Массив <c>SystemImagesData</c> с информацией обо всех изображениях корня.</returns>
         public static SystemImagesData[] GetAll ()
 		{
-			AllDataItemsCollection<SystemImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData> (new SQLinq.SQLinq<SystemImagesData> (), null);
-			return c.Cast<SystemImagesData> ().ToArray ();
+			AllDataItemsCollection<SystemImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData> (new SQLinq.SQLinq<SystemImagesData> (), null);
+			return items.Cast<SystemImagesData> ().ToArray ();
 		}
 
 		/// <summary>
@@ -47,8 +47,8 @@ namespace GARNOLIA.API
 		/// <param name="rootFolder">Папка изображения которой нужно получить.</param>
 		public static SystemImagesData[] GetAll (string rootFolder)
 		{
-			AllDataItemsCollection<SystemImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData> (new SQLinq.SQLinq<SystemImagesData> ().Where (x => x.Folder == rootFolder));
-			return c.Cast<SystemImagesData> ().ToArray ();
+			AllDataItemsCollection<SystemImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData> (new SQLinq.SQLinq<SystemImagesData> ().Where (x => x.Folder == rootFolder));
+			return items.Cast<SystemImagesData> ().ToArray ();
 		}
 
 		/// <summary>
@@ -116,8 +116,8 @@ namespace GARNOLIA.API
 		/// <param name="getData">Данные запроса.</param>
 		public static SystemImagesData[] Get(GetListItemsData getData)
 		{
-			AllDataItemsCollection<SystemImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData>(new SQLinq.SQLinq<SystemImagesData>(), getData);
-			return c.Cast<SystemImagesData>().ToArray();
+			AllDataItemsCollection<SystemImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData>(new SQLinq.SQLinq<SystemImagesData>(), getData);
+			return items.Cast<SystemImagesData>().ToArray();
 		}
 
 		/// <summary>
@@ -128,8 +128,8 @@ namespace GARNOLIA.API
 		/// <param name="rootFolder">Папа файлы которой нужно получить.</param>
 		public static SystemImagesData[] Get(GetListItemsData getData, string rootFolder)
 		{
-			AllDataItemsCollection<SystemImagesData> c = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData>(new SQLinq.SQLinq<SystemImagesData>().Where(x => x.Folder == rootFolder), getData);
-			return c.Cast<SystemImagesData>().ToArray();
+			AllDataItemsCollection<SystemImagesData> items = CurrentDatabase.DataAdapter.AllData.GetItems<SystemImagesData>(new SQLinq.SQLinq<SystemImagesData>().Where(x => x.Folder == rootFolder), getData);
+			return items.Cast<SystemImagesData>().ToArray();
 		}
 
 		/// <summary>
