@@ -21,10 +21,10 @@ namespace GARNOLIA.API
             var decryptionKey = CreateKey(24);
 
             var Config = WebConfigurationManager.OpenWebConfiguration("~");
-            var ConnStrings = (System.Web.Configuration.MachineKeySection)Config.GetSection("system.web/machineKey");
-            ConnStrings.ValidationKey = validationKey;
-            ConnStrings.DecryptionKey = decryptionKey;
-            ConnStrings.Validation = MachineKeyValidation.SHA1;
+            var machineKey = (System.Web.Configuration.MachineKeySection)Config.GetSection("system.web/machineKey");
+            machineKey.ValidationKey = validationKey;
+            machineKey.DecryptionKey = decryptionKey;
+            machineKey.Validation = MachineKeyValidation.SHA1;
             Config.Save();
         }
 
