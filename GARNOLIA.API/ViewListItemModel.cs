@@ -6,10 +6,10 @@ namespace GARNOLIA.API
 {
     public class ViewListItemModel
     {
-        public static ViewListItemModel Parse(ListValueCollection dt, ListData list)
+        public static ViewListItemModel Parse(ListValueCollection row, ListData list)
         {
             List<ViewListItemData> parsedItems = new List<ViewListItemData>();
-            foreach (var column in dt.Columns.Items)
+            foreach (var column in row.Columns.Items)
             {
                 var columnName = column.Name;
                 var item = new ViewListItemData();
@@ -30,13 +30,13 @@ namespace GARNOLIA.API
                     item.Type = SQLColumnType.Unknown;
                     item.ColumnTitle = columnName;
                 }
-                var value = dt[column];
+                var value = row[column];
                 item.Value = value;
 
                 parsedItems.Add(item);
             }
 
-            return new ViewListItemModel() { Folder = ((object)dt["Folder"].Value).ToString(), Items = parsedItems.ToArray() };
+            return new ViewListItemModel() { Folder = ((object)row["Folder"].Value).ToString(), Items = parsedItems.ToArray() };
         }
 
         public ViewListItemData[] Items
