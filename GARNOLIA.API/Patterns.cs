@@ -388,7 +388,7 @@ namespace GARNOLIA.API
                             QueryWhere = new List<SQLQueryWhereElement>
                             {
                                 new SQLQueryWhereItem(
-                                    (SQLQueryColumn)"IsFolder",
+                                    "IsFolder",
                                     true,
                                     SQLColumnType.Boolean,
                                     "=")

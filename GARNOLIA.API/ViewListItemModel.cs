@@ -36,7 +36,7 @@ namespace GARNOLIA.API
                 parsedItems.Add(item);
             }
 
-            return new ViewListItemModel() { Folder = ((object)row["Folder"].Value).ToString(), Items = parsedItems.ToArray() };
+            return new ViewListItemModel() { Folder = row["Folder"].Value.ToString(), Items = parsedItems.ToArray() };
         }
 
         public ViewListItemData[] Items
