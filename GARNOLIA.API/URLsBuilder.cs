@@ -105,8 +105,7 @@ namespace GARNOLIA.API
 
         public static string GetErrorURL(string errorId)
         {
-            string result = string.Format(URL_ERROR_PATTERN, errorId);
-            return result;
+            return string.Format(URL_ERROR_PATTERN, errorId);
         }
 
         private static string GetSourceQuery(string source, string url)
@@ -173,9 +172,7 @@ namespace GARNOLIA.API
 
             source = HttpUtility.UrlEncode(source);
 
-            string result = string.Format(URL_SITE_PAGES_ADD_ITEM_PATTERN, listStaticName, dataBaseName, source);
-
-            return result;
+            return string.Format(URL_SITE_PAGES_ADD_ITEM_PATTERN, listStaticName, dataBaseName, source);
         }
 
         public static string GetSitePagesUploadItem(string listStaticName, string dataBaseName)
@@ -203,9 +200,7 @@ namespace GARNOLIA.API
 
             source = HttpUtility.UrlEncode(source);
 
-            string result = string.Format(URL_SITE_PAGES_UPLOAD_ITEM_PATTERN, listStaticName, dataBaseName, source);
-
-            return result;
+            return string.Format(URL_SITE_PAGES_UPLOAD_ITEM_PATTERN, listStaticName, dataBaseName, source);
         }
 
         public static string GetNewFolderUrl(string listName, string dataBaseName, string rootFolder, string source)
@@ -220,8 +215,7 @@ namespace GARNOLIA.API
 
         public static string GetEditPageUrl(long pageId)
         {
-            string result = string.Format(URL_EDIT_PAGE_PATTERN, pageId);
-            return result;
+            return string.Format(URL_EDIT_PAGE_PATTERN, pageId);
         }
 
         public static string GetFullEditPageUrl(long pageId)
@@ -244,16 +238,12 @@ namespace GARNOLIA.API
 
         public static string GetPagesUrl(string rootFolder)
         {
-            string result = GetRootFolderQuery(rootFolder, URL_PAGES);
-
-            return result;
+            return GetRootFolderQuery(rootFolder, URL_PAGES);
         }
 
         public static string GetAddPageUrl(string rootFolder)
         {
-            string result = GetRootFolderQuery(rootFolder, URL_ADD_PAGE);
-
-            return result;
+            return GetRootFolderQuery(rootFolder, URL_ADD_PAGE);
         }
 
         public static string GetListsUrl(string dataBaseName)
@@ -426,30 +416,22 @@ namespace GARNOLIA.API
 
         public static string GetUserImagesUrl(string rootFolder)
         {
-            string result = GetRootFolderQuery(rootFolder, URL_USER_IMAGES);
-
-            return result;
+            return GetRootFolderQuery(rootFolder, URL_USER_IMAGES);
         }
 
         public static string GetAddUserImagesUrl(string rootFolder)
         {
-            string result = GetRootFolderQuery(rootFolder, URL_ADD_USER_IMAGES);
-
-            return result;
+            return GetRootFolderQuery(rootFolder, URL_ADD_USER_IMAGES);
         }
 
         public static string GetUserFilesUrl(string rootFolder)
         {
-            string result = GetRootFolderQuery(rootFolder, URL_USER_FILES);
-
-            return result;
+            return GetRootFolderQuery(rootFolder, URL_USER_FILES);
         }
 
         public static string GetAddUserFilesUrl(string rootFolder)
         {
-            string result = GetRootFolderQuery(rootFolder, URL_ADD_USER_FILE);
-
-            return result;
+            return GetRootFolderQuery(rootFolder, URL_ADD_USER_FILE);
         }
         public static string GetListColumnsUrl(string listName, string dataBaseName)
         {
@@ -477,39 +459,29 @@ namespace GARNOLIA.API
 
         public static string GetViewUserUrl(long userId)
         {
-            string result = string.Format(URL_VIEW_USER_PATTERN, userId);
-
-            return result;
+            return string.Format(URL_VIEW_USER_PATTERN, userId);
         }
 
         public static string GetEditUserUrl(long userId)
         {
-            string result = string.Format(URL_EDIT_USER_PATTERN, userId);
-
-            return result;
+            return string.Format(URL_EDIT_USER_PATTERN, userId);
         }
 
         public static string GetEditUserPasswordUrl(long userId)
         {
-            string result = string.Format(URD_EDIT_USER_PASSWORD_PATTERN, userId);
-
-            return result;
+            return string.Format(URD_EDIT_USER_PASSWORD_PATTERN, userId);
         }
 
        
        
         public static string GetEditMainMenuUrl(long itemId)
         {
-            string result = string.Format(URL_MAIN_MENU_EDIT_ITEM_PATTERN, itemId);
-
-            return result;
+            return string.Format(URL_MAIN_MENU_EDIT_ITEM_PATTERN, itemId);
         }
 
         public static string GetEditAdditionalMenuUrl(long itemId)
         {
-            string result = string.Format(URL_ADDITIONAL_MENU_EDIT_ITEM_PATTERN, itemId);
-
-            return result;
+            return string.Format(URL_ADDITIONAL_MENU_EDIT_ITEM_PATTERN, itemId);
         }
 
         public static string GetListDataWebPartExamplesUrl(string dataBaseName, string listStaticName)
@@ -540,9 +512,7 @@ namespace GARNOLIA.API
 
         public static string GetGetPatternUrl(string pattern)
         {
-            string result = string.Format(URL_GET_PATTERN_PATTERN, pattern);
-
-            return result;
+            return string.Format(URL_GET_PATTERN_PATTERN, pattern);
         }
 
         public static ElementData GetCurrentElementData()
