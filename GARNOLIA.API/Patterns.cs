@@ -68,8 +68,7 @@ namespace GARNOLIA.API
             AddSystemData(data);
             string patternXml = GetSitePatternXML(data);
 
-            string filePath = CreateSitePatternFile(data, patternXml);
-            return filePath;
+            return CreateSitePatternFile(data, patternXml);
         }
 
         #endregion
@@ -91,8 +90,7 @@ namespace GARNOLIA.API
             var dir = new DirectoryInfo(folder);
             FileInfo[] files = dir.GetFiles(GARNOLIAAPIConsts.PATTERN_FILE_SEARCH);
 
-            var patterns = files.Select(x => GetPatternName(x)).ToArray();
-            return patterns;
+            return files.Select(x => GetPatternName(x)).ToArray();
         }
         /// <summary>
         /// Проверяет, существует ли шаблон
@@ -102,8 +100,7 @@ namespace GARNOLIA.API
         public static bool IsPatternExists(string patternName)
         {
             string patternFilePath = GetPatternFilePath(patternName);
-            bool is_exists = File.Exists(patternFilePath);
-            return is_exists;
+            return File.Exists(patternFilePath);
         }
         /// <summary>
         /// Удаляет шаблон
@@ -270,8 +267,7 @@ namespace GARNOLIA.API
                 listName.Equals("MasterPages") ||
                 listName.Equals("Users");
 
-            bool is_not_system = !is_system;
-            return is_not_system;
+            return !is_system;
         }
 
         /// <summary>
@@ -317,8 +313,7 @@ namespace GARNOLIA.API
             var documentLibrares = GetDocumentLibraries(data.DocumentLibraries);
             sitePattern.DocumentLibraries.AddRange(documentLibrares);
             //формируем xml
-            string patternXml = Serializer.GetXML(sitePattern);
-            return patternXml;
+            return Serializer.GetXML(sitePattern);
         }
         /// <summary>
         /// Получает элементы списков для шаблона
@@ -474,8 +469,7 @@ namespace GARNOLIA.API
                 {
                     CreateSitePatternXMLFile(patternFolder, patternXml);
                     CopySiteFiles(patternFolder, data.DocumentLibraries);
-                    string patternFilePath = CreateSitePatternFileZip(allPatternsFolder, patternFolder, data.PatternName);
-                    return patternFilePath;
+                    return CreateSitePatternFileZip(allPatternsFolder, patternFolder, data.PatternName);
                 }
                 else
                 {
@@ -749,8 +743,7 @@ namespace GARNOLIA.API
         private static SitePatternData GetRestoreData(string patternFolder)
         {
             string patternXML = GetPatternXMLFileName(patternFolder);
-            var sitePattern = (SitePatternData)Serializer.ReadObject(patternXML, typeof(SitePatternData));
-            return sitePattern;
+            return (SitePatternData)Serializer.ReadObject(patternXML, typeof(SitePatternData));
         }
         /// <summary>
         /// Востанавливает страницы сайта из шаблона
@@ -943,8 +936,7 @@ namespace GARNOLIA.API
             string format = @"{0}/{1}";
             string rootFolder = Config.Current.SiteRootDir.TrimEnd('\\');
             string patternsFolder = "Patterns";
-            string path = string.Format(format, rootFolder, patternsFolder.TrimEnd('\\'));
-            return path;
+            return string.Format(format, rootFolder, patternsFolder.TrimEnd('\\'));
         }
 
         /// <summary>
@@ -1023,9 +1015,8 @@ namespace GARNOLIA.API
         private static string GetPatternXMLFileName(string patternFolder)
         {
             string format = @"{0}/{1}";
-            string path = string.Format(format, patternFolder.TrimEnd('\\'),
+            return string.Format(format, patternFolder.TrimEnd('\\'),
                 "SitePattern.xml");
-            return path;
         }
         /// <summary>
         /// Получает полный путь к папке файлов шаблона
@@ -1035,9 +1026,8 @@ namespace GARNOLIA.API
         private static string GetPatternFilesFolder(string patternFolder)
         {
             string format = @"{0}/{1}";
-            string path = string.Format(format, patternFolder.TrimEnd('\\'),
+            return string.Format(format, patternFolder.TrimEnd('\\'),
                 "Data");
-            return path;
         }
 
         /// <summary>
@@ -1097,9 +1087,8 @@ namespace GARNOLIA.API
         public static string GetPatternFileName(string patternName)
         {
             string format = "{0}.{1}";
-            string path = string.Format(format, patternName,
+            return string.Format(format, patternName,
                 "sp");
-            return path;
         }
         #endregion
 
