@@ -65,8 +65,7 @@ namespace GARNOLIA.API
 
             if (IsContainsResource(resourceName, cultureName))
             {
-                var resourceValue = GetResource(resourceName, cultureName);
-                return resourceValue;
+                return GetResource(resourceName, cultureName);
             }
             else
             {
@@ -76,8 +75,7 @@ namespace GARNOLIA.API
 
         private static bool IsResourcesLoad(string cultureName)
         {
-            var result = ResourcesDictionary.Keys.Contains(cultureName);
-            return result;
+            return ResourcesDictionary.Keys.Contains(cultureName);
         }
 
         private static bool LoadResources(string cultureName)
@@ -112,14 +110,12 @@ namespace GARNOLIA.API
 
         private static bool IsContainsResource(string resourceName, string cultureName)
         {
-            var result = ResourcesDictionary[cultureName].Keys.Contains(resourceName);
-            return result;
+            return ResourcesDictionary[cultureName].Keys.Contains(resourceName);
         }
 
         private static string GetResource(string resourceName, string cultureName)
         {
-            var result = ResourcesDictionary[cultureName][resourceName];
-            return result;
+            return ResourcesDictionary[cultureName][resourceName];
         }
 
         private static string GetDefaultResourceName()
@@ -129,8 +125,7 @@ namespace GARNOLIA.API
 
         private static string GetResourceFilePath(string cultureName)
         {
-            var filePath = string.Format("{0}/{1}.{2}.resx", _ResourcesDir, _ResourcesStartFileName, cultureName);
-            return filePath;
+            return string.Format("{0}/{1}.{2}.resx", _ResourcesDir, _ResourcesStartFileName, cultureName);
         }
     }
 }

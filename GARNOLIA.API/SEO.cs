@@ -114,8 +114,7 @@ namespace GARNOLIA.API
 
             Uri currentUrl = new Uri(new Uri("http://localhost"), pageUrl);
 
-            string resultUrl = string.Format(PAGE_URL_PATTERN, currentUrl.AbsolutePath.Trim('/'));
-            return resultUrl;
+            return string.Format(PAGE_URL_PATTERN, currentUrl.AbsolutePath.Trim('/'));
         }
 
         private static string GetTrueUrl(string url)
@@ -125,33 +124,27 @@ namespace GARNOLIA.API
                 return string.Empty;
             }
 
-            string result = HttpUtility.UrlPathEncode(url);
-
-            return result;
+            return HttpUtility.UrlPathEncode(url);
         }
 
         private static string GetSitemapDate(DateTime date)
         {
-            string result = string.Format("{0}-{1}-{2}", date.Year.ToString("D4"), date.Month.ToString("D2"), date.Day.ToString("D2"));
-            return result;
+            return string.Format("{0}-{1}-{2}", date.Year.ToString("D4"), date.Month.ToString("D2"), date.Day.ToString("D2"));
         }
 
         private static string GetRobotsTxtFilePath(string siteRootDir)
         {
-            string result = string.Format("{0}/{1}", siteRootDir.TrimEnd('\\'), "robots.txt");
-            return result;
+            return string.Format("{0}/{1}", siteRootDir.TrimEnd('\\'), "robots.txt");
         }
 
         private static string GetSitemapFilePath(string siteRootDir)
         {
-            string result = string.Format("{0}/{1}", siteRootDir.TrimEnd('\\'), "sitemap.xml");
-            return result;
+            return string.Format("{0}/{1}", siteRootDir.TrimEnd('\\'), "sitemap.xml");
         }
 
         private static string GetSitemapFileUrl(string hostName)
         {
-            string result = string.Format("{0}/{1}", hostName.TrimEnd('/'), "sitemap.xml");
-            return result;
+            return string.Format("{0}/{1}", hostName.TrimEnd('/'), "sitemap.xml");
         }
     }
 }

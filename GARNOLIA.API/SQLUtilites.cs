@@ -29,8 +29,7 @@ namespace GARNOLIA.API
                 {
                     var command = new SqlCommand(query, connection);
                     command.Connection.Open();
-                    var result = command.ExecuteNonQuery();
-                    return result;
+                    return command.ExecuteNonQuery();
                 }
             }
             return -1;

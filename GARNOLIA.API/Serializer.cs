@@ -24,8 +24,7 @@ namespace GARNOLIA.API
                 xmlSerializer.Serialize(memoryStream, obj);
                 memoryStream.Position = 0;
                 var streamReader = new StreamReader(memoryStream);
-                var xml = streamReader.ReadToEnd();
-                return xml;
+                return streamReader.ReadToEnd();
             }
         }
 
@@ -57,8 +56,7 @@ namespace GARNOLIA.API
         public static object ReadObject(string file, Type type)
         {
             var xml = File.ReadAllText(file);
-            var obj = GetObject(xml, type);
-            return obj;
+            return GetObject(xml, type);
         }
 
         public static object GetObject(string xml, Type type)
@@ -70,8 +68,7 @@ namespace GARNOLIA.API
                 streamWriter.Write(xml);
                 streamWriter.Flush();
                 memoryStream.Position = 0;
-                var obj = xmlSerializer.Deserialize(memoryStream);
-                return obj;
+                return xmlSerializer.Deserialize(memoryStream);
             }
         }
     }

@@ -58,9 +58,7 @@ namespace GARNOLIA.API
 
         private static bool IsNeedCheckDataBases()
         {
-            bool isRepeat = DateTime.Now - LastCheckDataBase > GARNOLIAAPIConsts.SCHEDULED_CHECK_DATABASES_TIMESPAN;
-
-            return isRepeat;
+            return DateTime.Now - LastCheckDataBase > GARNOLIAAPIConsts.SCHEDULED_CHECK_DATABASES_TIMESPAN;
         }
 
         private static void CheckDataBases()

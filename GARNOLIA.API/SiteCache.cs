@@ -41,8 +41,7 @@ namespace GARNOLIA.API
         private static CacheDependency GetCacheDependency()
         {
             string cacheFile = GetCacheFile();
-            CacheDependency dependency = new CacheDependency(cacheFile);
-            return dependency;
+            return new CacheDependency(cacheFile);
         }
 
         private static string GetCacheFile()
