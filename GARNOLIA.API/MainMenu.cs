@@ -49,9 +49,8 @@ namespace GARNOLIA.API
 
         public static bool Contains(MainMenuData item)
         {
-            var itemFind = CurrentDatabase.DataAdapter.AllData.Contains<MainMenuData>(new SQLinq<MainMenuData>()
+            return CurrentDatabase.DataAdapter.AllData.Contains<MainMenuData>(new SQLinq<MainMenuData>()
                 .Where(x => x.ItemName == item.ItemName && x.ParentItem == item.ParentItem));
-            return itemFind;
         }
 
         public static MainMenuData Get(string item, float parentItem)
@@ -69,8 +68,7 @@ namespace GARNOLIA.API
         public static string GetName(long id)
         {
             MainMenuData item = Get(id);
-            var itemName = item.ItemName;
-            return itemName;
+            return item.ItemName;
 
         }
 
@@ -89,8 +87,7 @@ namespace GARNOLIA.API
         {
             if (!Contains(itemData))
             {
-                var id = CurrentDatabase.DataAdapter.AllData.AddItem<MainMenuData>(itemData);
-                return id;
+                return CurrentDatabase.DataAdapter.AllData.AddItem<MainMenuData>(itemData);
             }
             else
             {

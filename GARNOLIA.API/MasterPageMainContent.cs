@@ -9,8 +9,7 @@ namespace GARNOLIA.API
         public static MasterPageData Current 
         {
             get {
-                var data = MasterPageContent.GetMasterPageContent("MasterPageMain");
-                return data;
+                return MasterPageContent.GetMasterPageContent("MasterPageMain");
             }
         }
 

@@ -37,9 +37,8 @@ namespace GARNOLIA.API
 
         public static bool Contains(string staticName)
         {
-            var item = CurrentDatabase.DataAdapter.AllData.Contains<MasterPageData>(new SQLinq<MasterPageData>()
+            return CurrentDatabase.DataAdapter.AllData.Contains<MasterPageData>(new SQLinq<MasterPageData>()
                 .Where(x => x.StaticName == staticName));
-            return item;
         }
 
         public static bool CreateIfNotExists(string staticName)
@@ -83,8 +82,7 @@ namespace GARNOLIA.API
         {
             if (!Contains(pageData.StaticName))
             {
-                var id = CurrentDatabase.DataAdapter.AllData.AddItem<MasterPageData>(pageData);
-                return id;
+                return CurrentDatabase.DataAdapter.AllData.AddItem<MasterPageData>(pageData);
             }
             else
             {

@@ -69,8 +69,7 @@ namespace GARNOLIA.API
             var curUrl = new Uri(host, StartUrl);
             var uriBuilder = new UriBuilder(curUrl);
             uriBuilder.SetQueryParam(URL_PARAM, page.ToString());
-            var url = uriBuilder.Uri.PathAndQuery;
-            return url;
+            return uriBuilder.Uri.PathAndQuery;
         }
     }
 }

@@ -54,8 +54,7 @@ namespace GARNOLIA.API
             {
                 if (Children != null)
                 {
-                    var has = Children.Length > 0;
-                    return has;
+                    return Children.Length > 0;
                 }
 
                 return false;
@@ -64,8 +63,7 @@ namespace GARNOLIA.API
 
         public static ShowMenuData[] BuildShowMenuData(IMenuData[] data)
         {
-            var showMenuItems = GetShowMenuData(data, ROOT_ITEMS);
-            return showMenuItems;
+            return GetShowMenuData(data, ROOT_ITEMS);
         }
 
         private static ShowMenuData[] GetShowMenuData(IMenuData[] data, long parentId)

@@ -42,8 +42,7 @@ namespace GARNOLIA.API
 		}
 		public static bool Contains(string name)
 		{
-			var result = CurrentDatabase.DataAdapter.AllData.Contains<SystemFilesData>(new SQLinq.SQLinq<SystemFilesData>().Where(x => x.Name == name));
-			return result;
+			return CurrentDatabase.DataAdapter.AllData.Contains<SystemFilesData>(new SQLinq.SQLinq<SystemFilesData>().Where(x => x.Name == name));
 		}
 		public static SystemFilesData[] GetFolders(string rootFolder)
 		{
@@ -70,13 +69,11 @@ namespace GARNOLIA.API
 		}
 		public static long Save(HttpPostedFileBase file, string rootFolder)
 		{
-			var result = CurrentDatabase.SaveFile<SystemFilesData>(file, CurrentDatabase.DataAdapter.DataBaseName, rootFolder);
-			return result;
+			return CurrentDatabase.SaveFile<SystemFilesData>(file, CurrentDatabase.DataAdapter.DataBaseName, rootFolder);
 		}
 		public static long Save(Stream file, string fileName, string rootFolder)
 		{
-			var result = CurrentDatabase.SaveFile<SystemFilesData>(file, fileName, CurrentDatabase.DataAdapter.DataBaseName, rootFolder);
-			return result;
+			return CurrentDatabase.SaveFile<SystemFilesData>(file, fileName, CurrentDatabase.DataAdapter.DataBaseName, rootFolder);
 		}
 		public static void Delete(long id)
 		{

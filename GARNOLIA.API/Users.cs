@@ -66,8 +66,7 @@ namespace GARNOLIA.API
 				return true;
 
 			var usersDataBases = GARNOLIAAPIConsts.USERS_DATA_BASES.Select(x => x.ToLower()).ToArray();
-			var result = usersDataBases.Contains(dataBaseName.ToLower());
-			return result;
+			return usersDataBases.Contains(dataBaseName.ToLower());
 		}
 
 		public static void SetAuthCookie(string userName, bool rememberMe)
@@ -92,8 +91,7 @@ namespace GARNOLIA.API
 		}
 		public static bool Contains(string userName)
 		{
-			var users = CurrentDatabase.DataAdapter.AllData.Contains<UserData>(new SQLinq.SQLinq<UserData>().Where(x => x.UserName == userName));
-			return users;
+			return CurrentDatabase.DataAdapter.AllData.Contains<UserData>(new SQLinq.SQLinq<UserData>().Where(x => x.UserName == userName));
 		}
 		public static UserData Get(string userName)
 		{
@@ -204,8 +202,7 @@ namespace GARNOLIA.API
 		{
 			var sha1 = new SHA1CryptoServiceProvider().
 				ComputeHash(System.Text.Encoding.ASCII.GetBytes(password));
-			var result = Convert.ToBase64String(sha1);
-			return result;
+			return Convert.ToBase64String(sha1);
 		}
 	}
 }
