@@ -67,8 +67,7 @@ namespace GARNOLIA.API
 
         public static string GetName(long id)
         {
-            MainMenuData item = Get(id);
-            return item.ItemName;
+            return Get(id).ItemName;
 
         }
 

@@ -16,8 +16,7 @@ namespace GARNOLIA.API
         public PagerData(string pageStr, int itemsInPage, int totalItemsCount, string startUrl)
         {
             int page;
-            bool canParse = int.TryParse(pageStr, out page);
-            if (!canParse) page = 1;
+            if (!int.TryParse(pageStr, out page)) page = 1;
 
             Init(page, itemsInPage, totalItemsCount, startUrl);
         }

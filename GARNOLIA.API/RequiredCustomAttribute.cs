@@ -16,8 +16,7 @@ namespace GARNOLIA.API
             var str = value != null ? (string)value : string.Empty;
             if (string.IsNullOrEmpty(str))
             {
-                var errorMessage = FormatErrorMessage(validationContext.DisplayName);
-                return new ValidationResult(errorMessage);
+                return new ValidationResult(FormatErrorMessage(validationContext.DisplayName));
             }
 
             return ValidationResult.Success;

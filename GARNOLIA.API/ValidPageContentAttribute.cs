@@ -22,8 +22,7 @@ namespace GARNOLIA.API
                 }
                 catch (System.Exception ex)
                 {
-                    var errorMessage = FormatErrorMessage(ex.Message);
-                    return new ValidationResult(errorMessage);
+                    return new ValidationResult(FormatErrorMessage(ex.Message));
                 }
             }
 

@@ -30,8 +30,7 @@ namespace GARNOLIA.API
                     item.Type = SQLColumnType.Unknown;
                     item.ColumnTitle = columnName;
                 }
-                var value = row[column];
-                item.Value = value;
+                item.Value = row[column];
 
                 parsedItems.Add(item);
             }
