@@ -253,8 +253,8 @@ namespace GARNOLIA.DataBase
 
 		public ListColumnBase GetColumn(string name)
 		{
-			List<ListColumnBase> Columns = GetColumnsData();
-			IEnumerable<ListColumnBase> exColumns = Columns.Where(x => x.StaticName == name);
+			List<ListColumnBase> columns = GetColumnsData();
+			IEnumerable<ListColumnBase> exColumns = columns.Where(x => x.StaticName == name);
 			if (exColumns.Count() == 0)
 			{
 				throw new Exception("Column not exists");
@@ -268,8 +268,8 @@ namespace GARNOLIA.DataBase
 			//Кодируем необходимые параметры
 			ListColumnBase.EncodeColumnFields(ref updateColumn);
 
-			List<ListColumnBase> Columns = GetColumnsData();
-			IEnumerable<ListColumnBase> exColumns = Columns.Where(x => x.StaticName == updateColumn.StaticName);
+			List<ListColumnBase> columns = GetColumnsData();
+			IEnumerable<ListColumnBase> exColumns = columns.Where(x => x.StaticName == updateColumn.StaticName);
 			if (exColumns.Count() == 0)
 			{
 				throw new Exception("Column not exists");
@@ -277,7 +277,7 @@ namespace GARNOLIA.DataBase
 			ListColumnBase column = exColumns.First();
 			column.Title = updateColumn.Title;
 			column.ShowInView = updateColumn.ShowInView;
-			this.SetColumns(Columns);
+			this.SetColumns(columns);
 		}
 
 		public void DeleteColumn(ListColumnBase column)
@@ -287,12 +287,12 @@ namespace GARNOLIA.DataBase
 
 		public void DeleteColumn(string staticName)
 		{
-			List<ListColumnBase> Columns = GetColumnsData();
-			IEnumerable<ListColumnBase> exColumns = Columns.Where(x => x.StaticName == staticName);
+			List<ListColumnBase> columns = GetColumnsData();
+			IEnumerable<ListColumnBase> exColumns = columns.Where(x => x.StaticName == staticName);
 			if (exColumns.Count() > 0)
 			{
-				Columns.Remove(exColumns.First());
-				this.SetColumns(Columns);
+				columns.Remove(exColumns.First());
+				this.SetColumns(columns);
 			}
 		}
 
