@@ -87,28 +87,28 @@ namespace GARNOLIA.DataBase
 
         internal static string GetTableName(string table)
         {
-            string blockTable = table.Trim();
+            string tableName = table.Trim();
 
-            if (blockTable.Contains(" "))
+            if (tableName.Contains(" "))
             {
-                blockTable = blockTable.Substring(0, blockTable.IndexOf(" "));
+                tableName = tableName.Substring(0, tableName.IndexOf(" "));
             }
 
-            if (blockTable.Contains("."))
+            if (tableName.Contains("."))
             {
-                blockTable = blockTable.Substring(blockTable.IndexOf(".") + 1, blockTable.Length - (blockTable.IndexOf(".") + 1));
+                tableName = tableName.Substring(tableName.IndexOf(".") + 1, tableName.Length - (tableName.IndexOf(".") + 1));
             }
 
-            blockTable = blockTable.Trim('[', ']');
+            tableName = tableName.Trim('[', ']');
 
-            return blockTable;
+            return tableName;
         }
 
         internal static string GetColumnName(string column)
         {
-            string setClause = column.Trim();
-            setClause = setClause.Trim('[', ']');
-            return setClause;
+            string columnName = column.Trim();
+            columnName = columnName.Trim('[', ']');
+            return columnName;
         }
     }
 }
