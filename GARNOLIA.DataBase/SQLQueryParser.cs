@@ -54,22 +54,22 @@ namespace GARNOLIA.DataBase
             SQLQueryWhereCondition condition;
             SQLQueryWhereItems subItems;
 
-            foreach (XmlElement children in node.ChildNodes.OfType<XmlElement>())
+            foreach (XmlElement child in node.ChildNodes.OfType<XmlElement>())
             {
-                if (children.Name.Equals("item", StringComparison.OrdinalIgnoreCase))
+                if (child.Name.Equals("item", StringComparison.OrdinalIgnoreCase))
                 {
-                    item = GetSQLQueryWhereItem(children);
+                    item = GetSQLQueryWhereItem(child);
                     items.Add(item);
                 }
-                else if (children.Name.Equals("condition", StringComparison.OrdinalIgnoreCase))
+                else if (child.Name.Equals("condition", StringComparison.OrdinalIgnoreCase))
                 {
-                    condition = GetSQLQueryWhereCondition(children);
+                    condition = GetSQLQueryWhereCondition(child);
                     items.Add(condition);
                 }
-                else if (children.Name.Equals("items", StringComparison.OrdinalIgnoreCase))
+                else if (child.Name.Equals("items", StringComparison.OrdinalIgnoreCase))
                 {
                     subItems = new SQLQueryWhereItems();
-                    subItems.Items = GetSQLQueryItems(children);
+                    subItems.Items = GetSQLQueryItems(child);
                     items.Add(subItems);
                 }
             }
@@ -77,7 +77,7 @@ namespace GARNOLIA.DataBase
             return items;
         }
 
-        private static SQLQueryWhereItem GetSQLQueryWhereItem(XmlElement children)
+        private static SQLQueryWhereItem GetSQLQueryWhereItem(XmlElement node)
         {
             SQLQueryWhereItem item = new SQLQueryWhereItem
             {
@@ -85,7 +85,7 @@ namespace GARNOLIA.DataBase
             };
 
 
-            foreach (XmlElement xmlElement in children.ChildNodes.OfType<XmlElement>())
+            foreach (XmlElement xmlElement in node.ChildNodes.OfType<XmlElement>())
             {
                 if (xmlElement.Name.Equals("column", StringComparison.OrdinalIgnoreCase))
                 {
