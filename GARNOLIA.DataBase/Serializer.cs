@@ -52,23 +52,23 @@ namespace GARNOLIA.DataBase
         /// <returns>Xml в виде строки</returns>
         internal static string GetXMLClear(object obj)
         {
-            string query = GetXML(obj).Trim();
+            string xml = GetXML(obj).Trim();
 
             string nameSpaceEndPattern = "\r\n";
-            if (query.Contains(nameSpaceEndPattern))
+            if (xml.Contains(nameSpaceEndPattern))
             {
-                query = query.Substring(query.IndexOf(nameSpaceEndPattern) + nameSpaceEndPattern.Length).Trim();
+                xml = xml.Substring(xml.IndexOf(nameSpaceEndPattern) + nameSpaceEndPattern.Length).Trim();
             }
 
             string patternStart = "<";
             string patternEnd = ">";
             string patternSpace = " ";
-            if (query.StartsWith(patternStart) && query.Contains(patternEnd) && query.Contains(patternSpace) && query.IndexOf(patternSpace) < query.IndexOf(patternEnd))
+            if (xml.StartsWith(patternStart) && xml.Contains(patternEnd) && xml.Contains(patternSpace) && xml.IndexOf(patternSpace) < xml.IndexOf(patternEnd))
             {
-                query = query.Remove(query.IndexOf(patternSpace), query.IndexOf(patternEnd) - query.IndexOf(patternSpace));
+                xml = xml.Remove(xml.IndexOf(patternSpace), xml.IndexOf(patternEnd) - xml.IndexOf(patternSpace));
             }
 
-            return query;
+            return xml;
         }
 
         /// <summary>
