@@ -7,16 +7,16 @@ namespace GARNOLIA.DataBase
         public static List<T> Join<T>(this List<T> list, T joinItem)
         {
             List<T> joinedList = new List<T>();
-            bool nFirst = true;
+            bool isFirst = true;
             foreach (T item in list)
             {
-                if (!nFirst)
+                if (!isFirst)
                 {
                     joinedList.Add(joinItem);
                 }
                 else
                 {
-                    nFirst = false;
+                    isFirst = false;
                 }
                 joinedList.Add(item);
             }
