@@ -75,7 +75,7 @@ namespace GARNOLIA.DataBase
             // Only the table name is filled in now. The doubled braces survive as {1} for the
             // column name and {0} for the column definition, which GetColumnQueryAllData fills for
             // each column.
-            string columnPattern = string.Format(@"IF NOT EXISTS (SELECT * FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME='{0}' AND COLUMN_NAME='{{1}}') BEGIN ALTER TABLE [dbo].[{0}] ADD {{0}}; END", AllDataTableName);
+            string addColumnPattern = string.Format(@"IF NOT EXISTS (SELECT * FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME='{0}' AND COLUMN_NAME='{{1}}') BEGIN ALTER TABLE [dbo].[{0}] ADD {{0}}; END", AllDataTableName);
 
             #region "String queries"
             // Each type template keeps a {0} slot for the column index; here it yields
@@ -106,12 +106,12 @@ namespace GARNOLIA.DataBase
 
             // There are 20 NVARCHAR(255) columns and 10 of each other type, so 70 numbered columns
             // plus 7 fixed ones make 77 statements.
-            allDataColumns.AddRange(GetColumnQueryAllData(columnPattern, nvarchar255, 20, "nvarchar255"));
-            allDataColumns.AddRange(GetColumnQueryAllData(columnPattern, nvarcharMax, 10, "nvarcharMAX"));
-            allDataColumns.AddRange(GetColumnQueryAllData(columnPattern, intColumn, 10, "int"));
-            allDataColumns.AddRange(GetColumnQueryAllData(columnPattern, floatColumn, 10, "float"));
-            allDataColumns.AddRange(GetColumnQueryAllData(columnPattern, bitColumn, 10, "bit"));
-            allDataColumns.AddRange(GetColumnQueryAllData(columnPattern, datetimeColumn, 10, "datetime"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarchar255, 20, "nvarchar255"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarcharMax, 10, "nvarcharMAX"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, intColumn, 10, "int"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, floatColumn, 10, "float"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, bitColumn, 10, "bit"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, datetimeColumn, 10, "datetime"));
 
             return allDataColumns;
         }
