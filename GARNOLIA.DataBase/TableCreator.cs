@@ -106,12 +106,12 @@ namespace GARNOLIA.DataBase
 
             // There are 20 NVARCHAR(255) columns and 10 of each other type, so 70 numbered columns
             // plus 7 fixed ones make 77 statements.
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarchar255, 20, "nvarchar255"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarcharMax, 10, "nvarcharMAX"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, intColumn, 10, "int"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, floatColumn, 10, "float"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, bitColumn, 10, "bit"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, datetimeColumn, 10, "datetime"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarchar255, AllDataColumns.columnNvarchar255Count, "nvarchar255"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarcharMax, AllDataColumns.columnNvarcharMAXCount, "nvarcharMAX"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, intColumn, AllDataColumns.columnNvarcharIntCount, "int"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, floatColumn, AllDataColumns.columnNvarcharFloatCount, "float"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, bitColumn, AllDataColumns.columnNvarcharBitCount, "bit"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, datetimeColumn, AllDataColumns.columnNvarcharDatetimeCount, "datetime"));
 
             return allDataColumns;
         }
