@@ -66,8 +66,7 @@ namespace GARNOLIA.DataBase
                                                                 );",
                                                                 AllDataTableName,
                                                                 "Id");
-            string distributionCenterTableQuery = string.Format(@"IF NOT EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[{0}]') AND type in (N'U')) BEGIN {1} END;", AllDataTableName, baseQuery);
-            return distributionCenterTableQuery;
+            return string.Format(@"IF NOT EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[{0}]') AND type in (N'U')) BEGIN {1} END;", AllDataTableName, baseQuery);
         }
 
         List<string> GetQueryesAllDataCreateColumns()
@@ -170,8 +169,7 @@ namespace GARNOLIA.DataBase
                                                                 ListsTableName,
                                                                 "Id");
 
-            string distributionCenterTableQuery = string.Format(@"IF NOT EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[{0}]') AND type in (N'U')) BEGIN {1} END;", ListsTableName, baseQuery);
-            return distributionCenterTableQuery;
+            return string.Format(@"IF NOT EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[{0}]') AND type in (N'U')) BEGIN {1} END;", ListsTableName, baseQuery);
         }
 
         /// <summary>
