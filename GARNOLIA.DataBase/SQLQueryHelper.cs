@@ -25,8 +25,7 @@ namespace GARNOLIA.DataBase
         /// <returns></returns>
         internal static string[] GetTrueColumnsNames(string[] columns)
         {
-            columns = columns.Select(x => GetTrueColumnName(x)).ToArray();
-            return columns;
+            return columns.Select(x => GetTrueColumnName(x)).ToArray();
         }
 
         /// <summary>
@@ -36,8 +35,7 @@ namespace GARNOLIA.DataBase
         /// <returns></returns>
         internal static string GetClearColumn(string column)
         {
-            column = column.Trim().Trim('[', ']');
-            return column;
+            return column.Trim().Trim('[', ']');
         }
 
         /// <summary>
@@ -47,8 +45,7 @@ namespace GARNOLIA.DataBase
         /// <returns></returns>
         internal static string GetOrderBySQL(List<SQLQueryOrderByItem> orderBy)
         {
-            string orderByStr = string.Join(", ", orderBy);
-            return orderByStr;
+            return string.Join(", ", orderBy);
         }
 
         /// <summary>
@@ -81,8 +78,7 @@ namespace GARNOLIA.DataBase
                 }
             }
 
-            string str = string.Join(" ", whereItems);
-            return str;
+            return string.Join(" ", whereItems);
         }
 
         internal static string GetTableName(string table)

@@ -12,8 +12,7 @@ namespace GARNOLIA.DataBase
     {
         public static List<SQLQueryWhereElement> GetSQLQueryWhere(string queryWhereXML)
         {
-            List<SQLQueryWhereElement> items = ParseSQLQueryWhere(queryWhereXML);
-            return items;
+            return ParseSQLQueryWhere(queryWhereXML);
         }
 
         /// <summary>
@@ -26,8 +25,7 @@ namespace GARNOLIA.DataBase
             XmlDocument queryWhereDoc = new XmlDocument();
             queryWhereDoc.XmlResolver = null;
             queryWhereDoc.LoadXml(queryWhereXML);
-            List<SQLQueryWhereElement> items = GetSQLQueryItems(queryWhereDoc.DocumentElement);
-            return items;
+            return GetSQLQueryItems(queryWhereDoc.DocumentElement);
         }
 
         /// <summary>
@@ -38,8 +36,7 @@ namespace GARNOLIA.DataBase
         public static List<SQLQueryOrderByItem> ParseSQLQueryColumns(string columnsStr)
         {
             string[] columns = columnsStr.Split(new[] { ',' });
-            List<SQLQueryOrderByItem> sqlColumns = columns.Select(x => new SQLQueryOrderByItem(x.Trim())).ToList();
-            return sqlColumns;
+            return columns.Select(x => new SQLQueryOrderByItem(x.Trim())).ToList();
         }
 
         /// <summary>

@@ -11,8 +11,7 @@ namespace GARNOLIA.DataBase
     {
         public static string GetEncodeValue(object value, SQLColumnType type)
         {
-            string valueStr = GetValue(value, type, true);
-            return valueStr;
+            return GetValue(value, type, true);
         }
 
         /// <summary>
@@ -56,8 +55,7 @@ namespace GARNOLIA.DataBase
             }
 
             string valueText = Convert.ToString(value) ?? string.Empty;
-            string valueStr = string.Format(SQLQueryPatterns.VALUE_STRING_PATTERN, valueText.Replace("'", "''"));
-            return valueStr;
+            return string.Format(SQLQueryPatterns.VALUE_STRING_PATTERN, valueText.Replace("'", "''"));
         }
 
         /// <summary>
@@ -67,8 +65,7 @@ namespace GARNOLIA.DataBase
         /// <returns></returns>
         public static string GetSQLDate(DateTime date)
         {
-            string dateStr = date.ToString(SQLQueryPatterns.SQL_DATE_PATTERN);
-            return dateStr;
+            return date.ToString(SQLQueryPatterns.SQL_DATE_PATTERN);
         }
 
         private static bool IsNumber(string text)
