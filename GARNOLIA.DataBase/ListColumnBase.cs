@@ -53,8 +53,7 @@ namespace GARNOLIA.DataBase
 			{
 				return false;
 			}
-			bool res = StaticName == ((ListColumnBase)obj).StaticName;
-			return res;
+			return StaticName == ((ListColumnBase)obj).StaticName;
 		}
 
 		public override int GetHashCode()

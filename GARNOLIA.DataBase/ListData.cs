@@ -202,8 +202,7 @@ namespace GARNOLIA.DataBase
 			//Инициализируем новый список
 			List<ListColumnBase> columnsList = new List<ListColumnBase>();
 			//Делаем сериализацию
-			string emptyColumn = Serializer.GetXML(columnsList);
-			return emptyColumn;
+			return Serializer.GetXML(columnsList);
 		}
 
 		public List<ListColumnBase> GetColumnsData()
@@ -259,8 +258,7 @@ namespace GARNOLIA.DataBase
 			{
 				throw new Exception("Column not exists");
 			}
-			ListColumnBase column = exColumns.First();
-			return column;
+			return exColumns.First();
 		}
 
 		public void UpdateColumn(ListColumnBase updateColumn)
@@ -318,8 +316,7 @@ namespace GARNOLIA.DataBase
 		private bool ContainsColumnWithEncodeName(string name)
 		{
 			List<ListColumnBase> columns = GetColumnsData();
-			bool res = columns.Where(x => x.StaticName == name).Count() > 0;
-			return res;
+			return columns.Where(x => x.StaticName == name).Count() > 0;
 		}
 
 		/// <summary>
@@ -340,8 +337,7 @@ namespace GARNOLIA.DataBase
 		/// <returns></returns>
 		public T GetNewListItem<T>()
 		{
-			T res = AllData.GetNewListItemStatic<T>(this.Id);
-			return res;
+			return AllData.GetNewListItemStatic<T>(this.Id);
 		}
 
 		/// <summary>
@@ -351,8 +347,7 @@ namespace GARNOLIA.DataBase
 		public void SetColumns(List<ListColumnBase> columnsData)
 		{
 			//Сериализуем колонки
-			string columns = Serializer.GetXML(columnsData);
-			this.Columns = columns;
+			this.Columns = Serializer.GetXML(columnsData);
 			UpdateList();
 		}
 	}

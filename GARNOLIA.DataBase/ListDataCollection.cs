@@ -42,8 +42,7 @@ namespace GARNOLIA.DataBase
 		{
 			get
 			{
-				ListData data = new ListData(_dt.Rows[index], _Parent);
-				return data;
+				return new ListData(_dt.Rows[index], _Parent);
 			}
 		}
 

@@ -75,8 +75,7 @@ namespace GARNOLIA.DataBase
                                             SQLQueryValue.GetValue(deletedTerm, SQLColumnType.Bool));
             }
 
-            string query = string.Format("SELECT * FROM [{0}] {1};", ListsTableName, termWhere);
-            return query;
+            return string.Format("SELECT * FROM [{0}] {1};", ListsTableName, termWhere);
         }
 
         /// <summary>
@@ -85,12 +84,11 @@ namespace GARNOLIA.DataBase
         /// <returns>Строка запроса</returns>
         private string GetSQLQueryPatternAddList()
         {
-            string pattern = string.Format("INSERT INTO [{0}] ([{1}] ,[{2}] ,[{3}] ,[{4}]) VALUES ({{0}}, {{1}}, {{2}}, {{3}});", ListsTableName,
+            return string.Format("INSERT INTO [{0}] ([{1}] ,[{2}] ,[{3}] ,[{4}]) VALUES ({{0}}, {{1}}, {{2}}, {{3}});", ListsTableName,
                ListTableColumns.Title,
                ListTableColumns.StaticName,
                ListTableColumns.Columns,
                AllDataColumns.IsDeleted);
-            return pattern;
         }
 
         /// <summary>
@@ -99,12 +97,11 @@ namespace GARNOLIA.DataBase
         /// <returns>Строка запроса</returns>
         private string GetSQLQueryPatternUpdateList()
         {
-            string pattern = string.Format("UPDATE [{0}] SET [{2}] = {{1}}, [{3}] = {{2}}, [{4}] = {{3}} WHERE [{1}] = {{0}};", ListsTableName, 
+            return string.Format("UPDATE [{0}] SET [{2}] = {{1}}, [{3}] = {{2}}, [{4}] = {{3}} WHERE [{1}] = {{0}};", ListsTableName, 
                 AllDataColumns.Id,
                ListTableColumns.Title,
                ListTableColumns.StaticName,
                ListTableColumns.Columns);
-            return pattern;
         }
 
         #endregion SQL
@@ -176,8 +173,7 @@ namespace GARNOLIA.DataBase
                 ListData currentList = GetListByStaticName(tempName);
 
                 //Ставим уникальное имя в БД
-                string newStaticName = string.Format(NEW_STATIC_NAME_PATTERN, currentList.Id);
-                currentList.StaticName = newStaticName;
+                currentList.StaticName = string.Format(NEW_STATIC_NAME_PATTERN, currentList.Id);
                 UpdateList(currentList);
             }
         }
@@ -313,8 +309,7 @@ namespace GARNOLIA.DataBase
         public ListDataCollection GetAllLists()
         {
             DataTable dt = GetListsData();
-            ListDataCollection list = new ListDataCollection(dt, this);
-            return list;
+            return new ListDataCollection(dt, this);
         }
 
         /// <summary>
@@ -344,8 +339,7 @@ namespace GARNOLIA.DataBase
             ListName listNameAttr = GetListaNameAttribute<T>();
             if(IsListExists(listNameAttr.StaticName))
             {
-                ListData list = this[listNameAttr.StaticName];
-                return list;
+                return this[listNameAttr.StaticName];
             }
 
             return null;
@@ -360,8 +354,7 @@ namespace GARNOLIA.DataBase
             if (CheckList<T>())
             {
                 ListName listNameAttr = GetListaNameAttribute<T>();
-                ListData list = this[listNameAttr.StaticName];
-                return list;
+                return this[listNameAttr.StaticName];
             }
 
             return null;
@@ -406,8 +399,7 @@ namespace GARNOLIA.DataBase
             DataRow listRow = SelectFirstRow(string.Format("{0} = '{1}'", ListTableColumns.StaticName, listName));
             if (listRow != null)
             {
-                ListData result = new ListData(listRow, this);
-                return result;
+                return new ListData(listRow, this);
             }
 
             return null;
@@ -425,8 +417,7 @@ namespace GARNOLIA.DataBase
             DataRow listRow = SelectFirstRow(string.Format("{0} = '{1}'", ListTableColumns.Title, listName));
             if (listRow != null)
             {
-                ListData result = new ListData(listRow, this);
-                return result;
+                return new ListData(listRow, this);
             }
 
             return null;
@@ -442,8 +433,7 @@ namespace GARNOLIA.DataBase
             DataRow listRow = SelectFirstRow(string.Format("{0} = {1}", AllDataColumns.Id, id));
             if (listRow != null)
             {
-                ListData result = new ListData(listRow, this);
-                return result;
+                return new ListData(listRow, this);
             }
 
             return null;
@@ -490,8 +480,7 @@ namespace GARNOLIA.DataBase
 
             if (lst.Count() > 0)
             {
-                ListData item = lst.First();
-                return item;
+                return lst.First();
             }
 
             return null;
@@ -505,8 +494,7 @@ namespace GARNOLIA.DataBase
         {
             string query = GetSQLQueryGetAllLists(ItemsState.Deleted);
             DataTable dt = _Parent.DatabaseAccess.GetData(query);
-            ListDataCollection list = new ListDataCollection(dt, this);
-            return list;
+            return new ListDataCollection(dt, this);
         }
 
         #endregion Получить удалённый
@@ -614,8 +602,7 @@ namespace GARNOLIA.DataBase
             get
             {
                 DataTable dt = GetListsData();
-                ListData list = new ListData(dt.Rows[index], this);
-                return list;
+                return new ListData(dt.Rows[index], this);
             }
         }
 
@@ -628,8 +615,7 @@ namespace GARNOLIA.DataBase
         {
             get
             {
-                ListData list = GetList(listName);
-                return list;
+                return GetList(listName);
             }
         }
 
@@ -709,8 +695,7 @@ namespace GARNOLIA.DataBase
             //Если есть таблица в кэше, берем оттуда
             if (IsWebCache())
             {
-                DataTable t = (DataTable) HttpContext.Current.Cache[CACHE_LISTS_KEY];
-                return t;
+                return (DataTable) HttpContext.Current.Cache[CACHE_LISTS_KEY];
             }
             else
             {
@@ -777,8 +762,7 @@ namespace GARNOLIA.DataBase
         private DataTable GetAllListsFromDataBase()
         {
             string query = GetSQLQueryGetAllLists(ItemsState.NotDeleted);
-            DataTable dt = _Parent.DatabaseAccess.GetData(query);
-            return dt;
+            return _Parent.DatabaseAccess.GetData(query);
         }
 
         #endregion Get from Base
@@ -810,9 +794,7 @@ namespace GARNOLIA.DataBase
         private DataRow[] SelectRows(string filter)
         {
             DataTable dt = GetListsData();
-            DataRow[] rows = dt.Select(filter);
-
-            return rows;
+            return dt.Select(filter);
         }
 
         #endregion DataTable
