@@ -31,8 +31,7 @@ namespace GARNOLIA.DataBase
         internal static bool TryGetFieldValueInt(object cell, out int dataInt)
         {
             string fieldValue = GetFieldValue(cell);
-            bool tryParse = int.TryParse(fieldValue, out dataInt);
-            return tryParse;
+            return int.TryParse(fieldValue, out dataInt);
         }
 
         /// <summary>
@@ -43,8 +42,7 @@ namespace GARNOLIA.DataBase
         internal static bool TryGetFieldValueLong(object cell, out long dataLong)
         {
             string fieldValue = GetFieldValue(cell);
-            bool tryParse = long.TryParse(fieldValue, out dataLong);
-            return tryParse;
+            return long.TryParse(fieldValue, out dataLong);
         }
 
         /// <summary>
@@ -55,8 +53,7 @@ namespace GARNOLIA.DataBase
         internal static bool TryGetFieldValueDateTime(object cell, out DateTime dataDateTime)
         {
             string fieldValue = GetFieldValue(cell);
-            bool tryParse = DateTime.TryParse(fieldValue, out dataDateTime);
-            return tryParse;
+            return DateTime.TryParse(fieldValue, out dataDateTime);
         }
 
         /// <summary>
@@ -67,8 +64,7 @@ namespace GARNOLIA.DataBase
         internal static bool TryGetFieldValueBool(object cell, out bool dataBool)
         {
             string fieldValue = GetFieldValue(cell);
-            bool tryParse = bool.TryParse(fieldValue, out dataBool);
-            return tryParse;
+            return bool.TryParse(fieldValue, out dataBool);
         }
 
         /// <summary>

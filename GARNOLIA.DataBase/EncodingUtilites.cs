@@ -17,8 +17,7 @@ namespace GARNOLIA.DataBase
         {
             byte[] sourceBytes = Encoding.UTF8.GetBytes(str);
             byte[] convertedBytes = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, sourceBytes);
-            string result = Encoding.Unicode.GetString(convertedBytes);
-            return result;
+            return Encoding.Unicode.GetString(convertedBytes);
         }
 
         /// <summary>
@@ -30,8 +29,7 @@ namespace GARNOLIA.DataBase
         {
             byte[] sourceBytes = Encoding.Unicode.GetBytes(str);
             byte[] convertedBytes = Encoding.Convert(Encoding.Unicode, Encoding.ASCII, sourceBytes);
-            string result = Encoding.ASCII.GetString(convertedBytes);
-            return result;
+            return Encoding.ASCII.GetString(convertedBytes);
         }
 
         /// <summary>
@@ -43,8 +41,7 @@ namespace GARNOLIA.DataBase
         {
             byte[] sourceBytes = Encoding.Unicode.GetBytes(str);
             byte[] convertedBytes = Encoding.Convert(Encoding.Unicode, Encoding.UTF8, sourceBytes);
-            string result = Encoding.UTF8.GetString(convertedBytes);
-            return result;
+            return Encoding.UTF8.GetString(convertedBytes);
         }
     }
 }

@@ -39,9 +39,7 @@ namespace GARNOLIA.DataBase
                 xmlSer.Serialize(s, obj);
                 s.Position = 0;
                 StreamReader sR = new StreamReader(s);
-                string xml = sR.ReadToEnd();
-
-                return xml;
+                return sR.ReadToEnd();
             }
         }
 
@@ -80,8 +78,7 @@ namespace GARNOLIA.DataBase
         internal static object ReadObject(string file, Type type)
         {
             string xmlString = File.ReadAllText(file);
-            object obj = GetObject(xmlString, type);
-            return obj;
+            return GetObject(xmlString, type);
         }
 
         /// <summary>
@@ -100,8 +97,7 @@ namespace GARNOLIA.DataBase
                 sW.Write(xml);
                 sW.Flush();
                 s.Position = 0;
-                object obj = xmlSer.Deserialize(s);
-                return obj;
+                return xmlSer.Deserialize(s);
             }
         }
     }

@@ -20,8 +20,7 @@ namespace GARNOLIA.DataBase
         public static bool IsValidStaticName(string staticName)
         {
             Regex reg = new Regex(REGEX_STATIC_NAME, RegexOptions.IgnoreCase);
-            bool isValid = reg.IsMatch(staticName);
-            return isValid;
+            return reg.IsMatch(staticName);
         }
     }
 }
