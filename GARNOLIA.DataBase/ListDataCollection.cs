@@ -38,7 +38,7 @@ namespace GARNOLIA.DataBase
 		/// </summary>
 		/// <param name="index">Номер ListData в таблице</param>
 		/// <returns></returns>
-		public global::GARNOLIA.DataBase.ListData this[int index]
+		public ListData this[int index]
 		{
 			get
 			{
