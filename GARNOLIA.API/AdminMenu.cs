@@ -202,17 +202,17 @@ namespace GARNOLIA.API
                 return false;
             }
 
-            var query1 = HttpUtility.ParseQueryString(currentUri.Query);
-            var query2 = HttpUtility.ParseQueryString(menuUri.Query);
+            var currentQuery = HttpUtility.ParseQueryString(currentUri.Query);
+            var menuQuery = HttpUtility.ParseQueryString(menuUri.Query);
 
-            foreach (string key in query2.AllKeys)
+            foreach (string key in menuQuery.AllKeys)
             {
-                if (!query1.AllKeys.Contains(key))
+                if (!currentQuery.AllKeys.Contains(key))
                 {
                     return false;
                 }
 
-                if (query2[key] != query1[key])
+                if (menuQuery[key] != currentQuery[key])
                 {
                     return false;
                 }

@@ -16,14 +16,14 @@ namespace GARNOLIA.API
             documentsDataSource.ClearDocumentLibraries(deletedDocuments.Cast<ListData>().Select(x => x.Id).ToArray());
 
             Pages.ClearAll();
-            var deletedLists2 = dataSource.DataAdapter.AllData.GetDeletedItemsFromAllLists();
-            foreach (var item in deletedLists2)
+            var deletedItems = dataSource.DataAdapter.AllData.GetDeletedItemsFromAllLists();
+            foreach (var item in deletedItems)
             {
                 dataSource.DataAdapter.AllData.ClearDeletedItems(item.List);
             }
 
-            var deletedLists3 = documentsDataSource.DataAdapter.AllData.GetDeletedItemsFromAllLists();
-            foreach (var item in deletedLists3)
+            var deletedFiles = documentsDataSource.DataAdapter.AllData.GetDeletedItemsFromAllLists();
+            foreach (var item in deletedFiles)
             {
                 documentsDataSource.ClearFiles(item.List);
             }
