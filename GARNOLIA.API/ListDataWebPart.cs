@@ -22,19 +22,19 @@ namespace GARNOLIA.API
         /// <returns>Сгенерированный HTML код страницы с данными веб-части списка на странице.</returns>
         public static ViewPageDataModel ParsePageHTML(MasterPageData masterPage, PageData page, ParsePageHTMLData data)
         {
-            ViewPageDataModel pageHtml = new ViewPageDataModel();
+            ViewPageDataModel model = new ViewPageDataModel();
 
-            pageHtml.Title = page.Title;
-            pageHtml.Head = string.Format("{0}\r\n{1}", masterPage.Head, page.Head);
+            model.Title = page.Title;
+            model.Head = string.Format("{0}\r\n{1}", masterPage.Head, page.Head);
 
             string masterContent = GetInputHtml(masterPage.Content);
             string[] allSections = GetAllSections(masterContent);
             string[] allSectionsHTML = GetAllSectionsHTML(allSections, page);
             string pageHTML = GetTrueHTML(masterContent, allSections, allSectionsHTML);
             string content = ParsePageHTML(pageHTML, data);
-            pageHtml.Content = content;
+            model.Content = content;
 
-            return pageHtml;
+            return model;
         }
 
         /// <summary>
@@ -200,8 +200,8 @@ namespace GARNOLIA.API
         {
             string pageHTML = GetInputHtml(html);
             string[] allWebParts = GetAllWebParts(pageHTML);
-            string[] allParagraphsHTML = GetWebPartsWithIds(allWebParts);
-            string trueHTML = GetTrueHTML(pageHTML, allWebParts, allParagraphsHTML);
+            string[] allWebPartsWithIds = GetWebPartsWithIds(allWebParts);
+            string trueHTML = GetTrueHTML(pageHTML, allWebParts, allWebPartsWithIds);
             return trueHTML;
         }
 
