@@ -37,11 +37,11 @@ namespace GARNOLIA.API
             AddLog("Warn", message);
         }
 
-        public static void Error(string message, Exception em)
+        public static void Error(string message, Exception exception)
         {
             try
             {
-                message = string.Format("{0}\r\n{1}\r\n{2}", message, em.Message, em.StackTrace);
+                message = string.Format("{0}\r\n{1}\r\n{2}", message, exception.Message, exception.StackTrace);
                 Error(message);
             }
             catch (Exception)
@@ -53,11 +53,11 @@ namespace GARNOLIA.API
             AddLog("Error", message);
         }
 
-        public static void Fatal(string message, Exception em)
+        public static void Fatal(string message, Exception exception)
         {
             try
             {
-                message = string.Format("{0}\r\n{1}\r\n{2}", message, em.Message, em.StackTrace);
+                message = string.Format("{0}\r\n{1}\r\n{2}", message, exception.Message, exception.StackTrace);
                 Fatal(message);
             }
             catch (Exception)
@@ -311,9 +311,9 @@ namespace GARNOLIA.API
                 try
                 {
                     var fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                    using (StreamReader sw = new StreamReader(fs))
+                    using (StreamReader reader = new StreamReader(fs))
                     {
-                        var fileData = sw.ReadToEnd();
+                        var fileData = reader.ReadToEnd();
                         var lines = fileData.Split('\n');
                         return lines;
                     }
