@@ -6,10 +6,10 @@ namespace GARNOLIA.API
 {
     public class EditListItemModel
     {
-        public static EditListItemModel Parse(ListValueCollection dt, ListData list)
+        public static EditListItemModel Parse(ListValueCollection row, ListData list)
         {
             List<EditListItemData> parsedItems = new List<EditListItemData>();
-            foreach (var column in dt.Columns.Items)
+            foreach (var column in row.Columns.Items)
             {
                 var columnName = column.Name;
                 var item = new EditListItemData();
@@ -25,13 +25,13 @@ namespace GARNOLIA.API
                     item.Type = AllDataColumns.GetSystemColumnType(columnName);
                 }
                 else item.Type = SQLColumnType.Unknown;
-                var value = dt[column];
+                var value = row[column];
                 item.Value = value;
 
                 parsedItems.Add(item);
             }
 
-            return new EditListItemModel() { Folder = ((object)dt["Folder"].Value).ToString(), Items = parsedItems.ToArray() };
+            return new EditListItemModel() { Folder = ((object)row["Folder"].Value).ToString(), Items = parsedItems.ToArray() };
         }
 
         public EditListItemData[] Items

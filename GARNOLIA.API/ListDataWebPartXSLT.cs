@@ -11,15 +11,15 @@ namespace GARNOLIA.API
 {
     public class ListDataWebPartXSLT
     {
-        public static string TransformData(ListValues dt, string dataXSLT)
+        public static string TransformData(ListValues listValues, string dataXSLT)
         {
             XDocument doc = new XDocument();
             XElement mainNode = new XElement("nodes");
             doc.Add(mainNode);
-            foreach (var row in dt.Rows)
+            foreach (var row in listValues.Rows)
             {
                 XElement childNode = new XElement("node");
-                foreach (var column in dt.Columns.Items)
+                foreach (var column in listValues.Columns.Items)
                 {
                     childNode.Add(new XAttribute(column.Name, DataTableUtilites.GetFieldValue(row[column])));
                 }
