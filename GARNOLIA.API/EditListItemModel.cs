@@ -31,7 +31,7 @@ namespace GARNOLIA.API
                 parsedItems.Add(item);
             }
 
-            return new EditListItemModel() { Folder = ((object)row["Folder"].Value).ToString(), Items = parsedItems.ToArray() };
+            return new EditListItemModel() { Folder = row["Folder"].Value.ToString(), Items = parsedItems.ToArray() };
         }
 
         public EditListItemData[] Items
