@@ -121,17 +121,17 @@ namespace GARNOLIA.API
             var result = string.Empty;
             var startIndex = 0;
 
-            if (text.Length > 100)
+            if (text.Length > GARNOLIAAPIConsts.SEARCH_CONTENT_FOUND_LENGTH_INDEX)
             {
-                startIndex = firstCharIndex < 30 ? 0 : firstCharIndex - 30;
-                result += firstCharIndex < 30 ? string.Empty : "...";
-                if (startIndex + 100 > text.Length)
+                startIndex = firstCharIndex < GARNOLIAAPIConsts.SEARCH_CONTENT_FOUND_START_INDEX ? 0 : firstCharIndex - GARNOLIAAPIConsts.SEARCH_CONTENT_FOUND_START_INDEX;
+                result += firstCharIndex < GARNOLIAAPIConsts.SEARCH_CONTENT_FOUND_START_INDEX ? string.Empty : "...";
+                if (startIndex + GARNOLIAAPIConsts.SEARCH_CONTENT_FOUND_LENGTH_INDEX > text.Length)
                 {
                     result += text.Substring(startIndex);
                 }
                 else
                 {
-                    result += text.Substring(startIndex, 100);
+                    result += text.Substring(startIndex, GARNOLIAAPIConsts.SEARCH_CONTENT_FOUND_LENGTH_INDEX);
                     result += "...";
                 }
             }
