@@ -71,7 +71,7 @@ namespace GARNOLIA.API
 
         public static string[] GetLogs(string searchText)
         {
-            return GetLogs(searchText, 3);
+            return GetLogs(searchText, GARNOLIAAPIConsts.SHOW_LOG_FILES);
         }
 
         public static string[] GetLogs(string searchText, int maxLogFiles)
@@ -270,9 +270,9 @@ namespace GARNOLIA.API
                     results.AddRange(SearchInFile(logFile.FullName, searchText));
                 }
 
-                if (results.Count > 5000)
+                if (results.Count > GARNOLIAAPIConsts.SHOW_LOG_LINES)
                 {
-                    var remove = results.Count - 5000;
+                    var remove = results.Count - GARNOLIAAPIConsts.SHOW_LOG_LINES;
                     results = results.Skip(remove).ToList();
                 }
 
