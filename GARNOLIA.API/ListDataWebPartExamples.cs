@@ -102,13 +102,13 @@ namespace GARNOLIA.API
 
         public static string GetExampleListLastItems(string dataBaseName, ListData list, bool isDocumentLibrary)
         {
-            var exampleWebPart = GetExampleListItems(dataBaseName, list, 10, isDocumentLibrary);
+            var exampleWebPart = GetExampleListItems(dataBaseName, list, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_LAST_ITEMS_COUNT, isDocumentLibrary);
             return exampleWebPart;
         }
 
         public static string GetExampleListAllItems(string dataBaseName, ListData list, bool isDocumentLibrary)
         {
-            var exampleWebPart = GetExampleListItems(dataBaseName, list, -1, isDocumentLibrary);
+            var exampleWebPart = GetExampleListItems(dataBaseName, list, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_ALL_ITEMS, isDocumentLibrary);
             return exampleWebPart;
         }
 
@@ -130,7 +130,7 @@ namespace GARNOLIA.API
         public static string GetExampleListItems(string dataBaseName, ListData list, bool isDocumentLibrary) 
         {
             var exampleWebPartSettingQueryWhere = GetListSettingsQuery();
-            var exampleWebPartSettings = GetListSettings(list.StaticName, dataBaseName, isDocumentLibrary, 10, exampleWebPartSettingQueryWhere, SETTINGS_ORDERBY);
+            var exampleWebPartSettings = GetListSettings(list.StaticName, dataBaseName, isDocumentLibrary, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_ITEMS_COUNT, exampleWebPartSettingQueryWhere, SETTINGS_ORDERBY);
             var xslWithPages = GetXSLListWithPages(list);
             var xslWithPagesPartial = GetXSLPartial(xslWithPages);
             var exampleWebPart = GetWebPartList(exampleWebPartSettings, xslWithPagesPartial);
