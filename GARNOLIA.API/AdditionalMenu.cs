@@ -47,10 +47,9 @@ namespace GARNOLIA.API
 
         public static bool Contains(AdditionalMenuData item)
         {
-            var itemFind = CurrentDatabase.DataAdapter.AllData.Contains<AdditionalMenuData>
+            return CurrentDatabase.DataAdapter.AllData.Contains<AdditionalMenuData>
                 (new SQLinq<AdditionalMenuData>()
                 .Where(x => x.ItemName == item.ItemName && x.ParentItem == item.ParentItem));
-            return itemFind;
         }
 
         public static AdditionalMenuData Get(string item, float parentItem)
@@ -66,9 +65,7 @@ namespace GARNOLIA.API
         }
         public static string GetName(long id)
         {
-            var item = Get(id);
-            var itemName = item.ItemName;
-            return itemName;
+            return Get(id).ItemName;
         }
 
         public static AdditionalMenuData Get(long id)
@@ -86,8 +83,7 @@ namespace GARNOLIA.API
         {
             if (!Contains(itemData))
             {
-                var id = CurrentDatabase.DataAdapter.AllData.AddItem<AdditionalMenuData>(itemData);
-                return id;
+                return CurrentDatabase.DataAdapter.AllData.AddItem<AdditionalMenuData>(itemData);
             }
             else
             {

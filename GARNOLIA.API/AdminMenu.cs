@@ -51,9 +51,7 @@ namespace GARNOLIA.API
         {
             var menu = GetAdminMenu();
 
-            var sections = menu.Items.Select(x => x.ItemSection).Distinct().ToArray();
-
-            return sections;
+            return menu.Items.Select(x => x.ItemSection).Distinct().ToArray();
         }
 
         #region Private methods
@@ -243,16 +241,12 @@ namespace GARNOLIA.API
         {
             var items = GetSectionItems(section);
 
-            var firstItem = items.Length > 0 ? items[0] : null;
-
-            return firstItem;
+            return items.Length > 0 ? items[0] : null;
         }
 
         public AdminMenuItemData[] GetSectionItems(string section)
         {
-            var items = this.Items.Where(x => x.ItemSection == section).OrderBy(x => x.Order).ToArray();
-
-            return items;
+            return this.Items.Where(x => x.ItemSection == section).OrderBy(x => x.Order).ToArray();
         }
     }
 
