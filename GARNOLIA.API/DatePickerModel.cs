@@ -18,8 +18,7 @@ namespace GARNOLIA.API
         {
             get
             {
-                var has = !string.IsNullOrEmpty(Id);
-                return has;
+                return !string.IsNullOrEmpty(Id);
             }
         }
     }

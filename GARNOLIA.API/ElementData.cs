@@ -9,8 +9,7 @@ namespace GARNOLIA.API
 
         public bool IsValid()
         {
-            bool result = DataBaseName != null && ListName != null;
-            return result;
+            return DataBaseName != null && ListName != null;
         }
     }
 }

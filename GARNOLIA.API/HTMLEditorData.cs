@@ -76,8 +76,7 @@ namespace GARNOLIA.API
         {
             // With Id "12345" this yields "tinymce-12345-0". A null Id is formatted as empty,
             // which gives "tinymce--0".
-            string textAreaClass = string.Format(TEXT_AREA_CLASS_PATTERN, Id);
-            return textAreaClass;
+            return string.Format(TEXT_AREA_CLASS_PATTERN, Id);
         }
 
         /// <summary>
@@ -110,8 +109,7 @@ namespace GARNOLIA.API
                 // The trailing comma lets this entry come before further entries in the
                 // configuration. The file name is placed between the quotes exactly as given,
                 // without escaping.
-                string cssFile = string.Format("content_css: \"{0}\",", CSS);
-                return cssFile;
+                return string.Format("content_css: \"{0}\",", CSS);
             }
 
             // When no stylesheet is set, the content_css entry is left out entirely.
