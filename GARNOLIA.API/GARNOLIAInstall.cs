@@ -77,8 +77,7 @@ namespace GARNOLIA.API
 		public static bool IsLock ()
 		{
 			var lockFile = GetLockInstallFile ();
-			bool result = System.IO.File.Exists (lockFile);
-			return result;
+			return System.IO.File.Exists (lockFile);
 		}
 
 		/// <summary>
@@ -87,8 +86,7 @@ namespace GARNOLIA.API
 		/// <returns>Путь к файла.</returns>
 		private static string GetLockInstallFile ()
 		{
-			var result = string.Format ("{0}/{1}", Config.Current.SiteRootDir.TrimEnd ('\\'), "install.lock");
-			return result;
+			return string.Format ("{0}/{1}", Config.Current.SiteRootDir.TrimEnd ('\\'), "install.lock");
 		}
 	}
 

@@ -14,15 +14,13 @@ namespace GARNOLIA.API
 
             var findPages = SearchPages(searchText);
 
-            var findPagesData = ParsePageSearch(findPages, searchText);
-            return findPagesData;
+            return ParsePageSearch(findPages, searchText);
         }
 
         private static PageData[] SearchPages(string searchText)
         {
             var searchQuery = GetSearchQuery(searchText);
-            var searchPages = Pages.GetByQuery(searchQuery);
-            return searchPages;
+            return Pages.GetByQuery(searchQuery);
         }
 
 
