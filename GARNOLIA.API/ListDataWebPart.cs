@@ -31,8 +31,7 @@ namespace GARNOLIA.API
             string[] allSections = GetAllSections(masterContent);
             string[] allSectionsHTML = GetAllSectionsHTML(allSections, page);
             string pageHTML = GetTrueHTML(masterContent, allSections, allSectionsHTML);
-            string content = ParsePageHTML(pageHTML, data);
-            model.Content = content;
+            model.Content = ParsePageHTML(pageHTML, data);
 
             return model;
         }
@@ -48,9 +47,7 @@ namespace GARNOLIA.API
             string pageHTML = GetInputHtml(html);
             string[] allWebParts = GetAllWebParts(pageHTML);
             string[] allWebPartsHTML = GetAllWebPartsHTML(allWebParts, data);
-            string trueHTML = GetTrueHTML(pageHTML, allWebParts, allWebPartsHTML);
-
-            return trueHTML;
+            return GetTrueHTML(pageHTML, allWebParts, allWebPartsHTML);
         }
 
         #region ParsePageHTML (sections)
@@ -201,8 +198,7 @@ namespace GARNOLIA.API
             string pageHTML = GetInputHtml(html);
             string[] allWebParts = GetAllWebParts(pageHTML);
             string[] allWebPartsWithIds = GetWebPartsWithIds(allWebParts);
-            string trueHTML = GetTrueHTML(pageHTML, allWebParts, allWebPartsWithIds);
-            return trueHTML;
+            return GetTrueHTML(pageHTML, allWebParts, allWebPartsWithIds);
         }
 
         #endregion
@@ -294,8 +290,7 @@ namespace GARNOLIA.API
 
             foreach (string webPart in allWebParts)
             {
-                string value = GetAllWebPartHTML(webPart, data);
-                html.Add(value);
+                html.Add(GetAllWebPartHTML(webPart, data));
             }
 
             return html.ToArray();
@@ -386,9 +381,7 @@ namespace GARNOLIA.API
 
             divNode.InnerHtml = newXSLT;
 
-            string result = string.Format("{0}", doc.DocumentNode.OuterHtml);
-
-            return result;
+            return string.Format("{0}", doc.DocumentNode.OuterHtml);
         }
 
         private static string GetAddWebPartHTML(HtmlNode xmlWebPart)
@@ -471,9 +464,7 @@ namespace GARNOLIA.API
             webPartIdInput.SetAttributeValue("value", id);
             formNode.AppendChild(webPartIdInput);
 
-            string result = string.Format("{0}", doc.DocumentNode.OuterHtml);
-
-            return result;
+            return string.Format("{0}", doc.DocumentNode.OuterHtml);
         }
 
         private static string GetUploadWebPartHTML(HtmlNode xmlWebPart)
@@ -554,9 +545,7 @@ namespace GARNOLIA.API
             webPartIdInput.SetAttributeValue("value", id);
             formNode.AppendChild(webPartIdInput);
 
-            string result = string.Format("{0}", doc.DocumentNode.OuterHtml);
-
-            return result;
+            return string.Format("{0}", doc.DocumentNode.OuterHtml);
         }
 
         #endregion
@@ -569,8 +558,7 @@ namespace GARNOLIA.API
 
             foreach (string webPart in allWebParts)
             {
-                string value = GetWebPartWithId(webPart);
-                html.Add(value);
+                html.Add(GetWebPartWithId(webPart));
             }
 
             return html.ToArray();
@@ -642,8 +630,6 @@ namespace GARNOLIA.API
 
         public static bool CheckAntiSpam(string webPartId, string pageAntiSpam)
         {
-            bool result;
-
             if (HttpContext.Current != null && HttpContext.Current.Cache != null)
             {
                 string antiSpamName = GetAntiSpamName(webPartId);
@@ -659,8 +645,7 @@ namespace GARNOLIA.API
 
                 string storedAntiSpam = value.ToString();
 
-                result = pageAntiSpam.Equals(storedAntiSpam);
-                return result;
+                return pageAntiSpam.Equals(storedAntiSpam);
             }
 
             return false;
@@ -673,9 +658,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("antispam_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("antispam_{0}_{1}", sessionId, webPartId);
         }
 
         #endregion
@@ -707,9 +690,7 @@ namespace GARNOLIA.API
                     return false;
                 }
 
-                bool result = value.ToString().Equals(Boolean.TrueString);
-
-                return result;
+                return value.ToString().Equals(Boolean.TrueString);
             }
 
             return false;
@@ -722,9 +703,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("trueadditem_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("trueadditem_{0}_{1}", sessionId, webPartId);
         }
 
         public static void SetErrorAddItem(string webPartId, AddItemErrorData data)
@@ -754,9 +733,7 @@ namespace GARNOLIA.API
                 {
                     return false;
                 }
-                bool result = value.ToString().Equals(Boolean.TrueString);
-
-                return result;
+                return value.ToString().Equals(Boolean.TrueString);
             }
 
             return false;
@@ -782,8 +759,7 @@ namespace GARNOLIA.API
                 {
                     return errorData;
                 }
-                AddItemErrorData result = (AddItemErrorData)value;
-                return result;
+                return (AddItemErrorData)value;
             }
 
             return errorData;
@@ -805,9 +781,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("erroraddItem_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("erroraddItem_{0}_{1}", sessionId, webPartId);
         }
 
         /// <summary>
@@ -822,9 +796,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("erroraddItemValues_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("erroraddItemValues_{0}_{1}", sessionId, webPartId);
         }
 
         #endregion
@@ -856,9 +828,7 @@ namespace GARNOLIA.API
                     return false;
                 }
 
-                bool result = value.ToString().Equals(Boolean.TrueString);
-
-                return result;
+                return value.ToString().Equals(Boolean.TrueString);
             }
 
             return false;
@@ -871,9 +841,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("trueuploaditem_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("trueuploaditem_{0}_{1}", sessionId, webPartId);
         }
 
         public static void SetErrorUploadItem(string webPartId, UploadItemErrorData data)
@@ -903,9 +871,7 @@ namespace GARNOLIA.API
                 {
                     return false;
                 }
-                bool result = value.ToString().Equals(Boolean.TrueString);
-
-                return result;
+                return value.ToString().Equals(Boolean.TrueString);
             }
 
             return false;
@@ -931,8 +897,7 @@ namespace GARNOLIA.API
                 {
                     return errorData;
                 }
-                UploadItemErrorData result = (UploadItemErrorData)value;
-                return result;
+                return (UploadItemErrorData)value;
             }
 
             return errorData;
@@ -945,9 +910,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("errorUploadItem_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("errorUploadItem_{0}_{1}", sessionId, webPartId);
         }
 
         public static string GetErrorUploadItemValuesName(string webPartId)
@@ -957,9 +920,7 @@ namespace GARNOLIA.API
             {
                 sessionId = HttpContext.Current.Session.SessionID;
             }
-            string key = string.Format("errorUploadItemValues_{0}_{1}", sessionId, webPartId);
-
-            return key;
+            return string.Format("errorUploadItemValues_{0}_{1}", sessionId, webPartId);
         }
 
         #endregion
