@@ -23,9 +23,7 @@ namespace GARNOLIA.API
             // удалить все комментарии из xml строки
             queryWhereXML = ListDataWebPartHelper.GetClearComments(queryWhereXML);
 
-            System.Collections.Generic.List<SQLQueryWhereElement> queryWhere = SQLQueryParser.GetSQLQueryWhere(queryWhereXML);
-
-            return queryWhere;
+            return SQLQueryParser.GetSQLQueryWhere(queryWhereXML);
         }
 
         /// <summary>
@@ -40,9 +38,7 @@ namespace GARNOLIA.API
                 return new System.Collections.Generic.List<SQLQueryOrderByItem>();
             }
 
-            System.Collections.Generic.List<SQLQueryOrderByItem> queryOrder = SQLQueryParser.ParseSQLQueryColumns(queryOrderBy);
-
-            return queryOrder;
+            return SQLQueryParser.ParseSQLQueryColumns(queryOrderBy);
         }
 
         /// <summary>
@@ -59,14 +55,12 @@ namespace GARNOLIA.API
             if (isDocumentLibrary.Equals(bool.TrueString, System.StringComparison.OrdinalIgnoreCase) )
             {
                 IDocumentLibraryAccess documentLibrary = Modules.GetDocumentLibraryOrUserDocumentLibrary(dataBaseName);
-                ListValues result = documentLibrary.DataAdapter.AllData.GetListItems(listName, getData);
-                return result;
+                return documentLibrary.DataAdapter.AllData.GetListItems(listName, getData);
             }
             else
             {
                 IDataLibraryAccess dataBase = Modules.GetDataLibraryOrUserDataLibrary(dataBaseName);
-                ListValues result = dataBase.DataAdapter.AllData.GetListItems(listName, getData);
-                return result;
+                return dataBase.DataAdapter.AllData.GetListItems(listName, getData);
             }
         }
     }
