@@ -20,14 +20,12 @@ namespace GARNOLIA.API
 
         public static string GetVariableTag(string variable) 
         {
-            var tag = string.Format("<!--{{{0}}}-->", variable);
-            return tag;
+            return string.Format("<!--{{{0}}}-->", variable);
         }
 
         public static string GetXslVariableTag(string variable) 
         {
-            var tag = string.Format("@{0}@", variable);
-            return tag;
+            return string.Format("@{0}@", variable);
         }
     }
 }
