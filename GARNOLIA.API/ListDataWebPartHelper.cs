@@ -21,14 +21,12 @@ namespace GARNOLIA.API
 
         public static bool ContainsWebPartSettings(HtmlNode xmlWebPart)
         {
-            var result = GetWebPartSettings(xmlWebPart) != null ? true : false;
-            return result;
+            return GetWebPartSettings(xmlWebPart) != null ? true : false;
         }
 
         public static HtmlNode GetWebPartSettings(HtmlNode xmlWebPart)
         {
-            var xmlSettings = GetWebPartPartial(xmlWebPart, "settings");
-            return xmlSettings;
+            return GetWebPartPartial(xmlWebPart, "settings");
         }
 
         public static string GetWebPartSettingValue(HtmlNode xmlWebPart, string settingsName)
@@ -39,8 +37,7 @@ namespace GARNOLIA.API
                 var attrSettingsName = GetAttributeValue(xmlSetting.Attributes["cmssettings"]);
                 if (attrSettingsName == settingsName)
                 {
-                    var settingsValue = xmlSetting.InnerHtml;
-                    return settingsValue;
+                    return xmlSetting.InnerHtml;
                 }
             }
             return string.Empty;
@@ -50,20 +47,17 @@ namespace GARNOLIA.API
 
         public static bool ContainsWebPartHTML(HtmlNode xmlWebPart)
         {
-            var result = GetWebPartHTML(xmlWebPart) != null ? true : false;
-            return result;
+            return GetWebPartHTML(xmlWebPart) != null ? true : false;
         }
 
         public static HtmlNode GetWebPartHTML(HtmlNode xmlWebPart)
         {
-            var xmlHTML = GetWebPartPartial(xmlWebPart, "html");
-            return xmlHTML;
+            return GetWebPartPartial(xmlWebPart, "html");
         }
 
         public static bool ContainsWebPartXSLT(HtmlNode xmlWebPart)
         {
-            var result = GetWebPartXSLT(xmlWebPart) != null ? true : false;
-            return result;
+            return GetWebPartXSLT(xmlWebPart) != null ? true : false;
         }
 
         public static HtmlNode GetWebPartXSLT(HtmlNode xmlWebPart)
@@ -113,16 +107,14 @@ namespace GARNOLIA.API
         {
             if (webPartsPages.Keys.Contains(webPartId))
             {
-                var page = webPartsPages[webPartId];
-                return page;
+                return webPartsPages[webPartId];
             }
             return 1;
         }
 
         public static string GetPageElementId(string webPartId)
         {
-            var id = string.Format("{0}{1}", "pagefor_", webPartId);
-            return id;
+            return string.Format("{0}{1}", "pagefor_", webPartId);
         }
 
         public static string GetWebPartIdFromPageElementId(string pageId)
@@ -139,8 +131,7 @@ namespace GARNOLIA.API
         #region Web part id for
         public static string GetWebPartIdForElementId(string webPartId)
         {
-            var id = string.Format("{0}{1}", "webpartidfor_", webPartId);
-            return id;
+            return string.Format("{0}{1}", "webpartidfor_", webPartId);
         }
         public static string GetWebPartIdFromWebPartIdForElementId(ListValueCollection values)
         {
@@ -155,8 +146,7 @@ namespace GARNOLIA.API
                 {
                     return string.Empty;
                 }
-                var id = GetWebPartIdFromWebPartIdForElementId(value.ToString());
-                return id;
+                return GetWebPartIdFromWebPartIdForElementId(value.ToString());
             }
             return string.Empty;
         }
@@ -174,8 +164,7 @@ namespace GARNOLIA.API
         #region Antispam item
         public static string GetAntiSpamElementId(string webPartId)
         {
-            var id = string.Format("{0}{1}", "antispamfor_", webPartId);
-            return id;
+            return string.Format("{0}{1}", "antispamfor_", webPartId);
         }
 
         public static string GetWebPartIdFromAntiSpamElementId(ListValueCollection values)
@@ -191,8 +180,7 @@ namespace GARNOLIA.API
                 {
                     return string.Empty;
                 }
-                var id = value.ToString();
-                return id;
+                return value.ToString();
             }
             return string.Empty;
         }
