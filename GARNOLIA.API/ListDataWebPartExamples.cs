@@ -102,14 +102,12 @@ namespace GARNOLIA.API
 
         public static string GetExampleListLastItems(string dataBaseName, ListData list, bool isDocumentLibrary)
         {
-            var exampleWebPart = GetExampleListItems(dataBaseName, list, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_LAST_ITEMS_COUNT, isDocumentLibrary);
-            return exampleWebPart;
+            return GetExampleListItems(dataBaseName, list, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_LAST_ITEMS_COUNT, isDocumentLibrary);
         }
 
         public static string GetExampleListAllItems(string dataBaseName, ListData list, bool isDocumentLibrary)
         {
-            var exampleWebPart = GetExampleListItems(dataBaseName, list, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_ALL_ITEMS, isDocumentLibrary);
-            return exampleWebPart;
+            return GetExampleListItems(dataBaseName, list, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_ALL_ITEMS, isDocumentLibrary);
         }
 
         public static string GetExampleListItems(string dataBaseName, ListData list, int itemsInPage, bool isDocumentLibrary)
@@ -123,8 +121,7 @@ namespace GARNOLIA.API
                                                         , SETTINGS_ORDERBY);
             var xslNoPages = GetXSLListNoPages(list);
             var xslNoPagesPartial = GetXSLPartial(xslNoPages);
-            var exampleWebPart = GetWebPartList(exampleWebPartSettings, xslNoPagesPartial);
-            return exampleWebPart;
+            return GetWebPartList(exampleWebPartSettings, xslNoPagesPartial);
         }
 
         public static string GetExampleListItems(string dataBaseName, ListData list, bool isDocumentLibrary) 
@@ -133,8 +130,7 @@ namespace GARNOLIA.API
             var exampleWebPartSettings = GetListSettings(list.StaticName, dataBaseName, isDocumentLibrary, GARNOLIAAPIConsts.WEB_PART_EXAMPLES_ITEMS_COUNT, exampleWebPartSettingQueryWhere, SETTINGS_ORDERBY);
             var xslWithPages = GetXSLListWithPages(list);
             var xslWithPagesPartial = GetXSLPartial(xslWithPages);
-            var exampleWebPart = GetWebPartList(exampleWebPartSettings, xslWithPagesPartial);
-            return exampleWebPart;
+            return GetWebPartList(exampleWebPartSettings, xslWithPagesPartial);
         }
 
         public static string GetExampleAddItem(string dataBaseName, ListData list) 
@@ -142,8 +138,7 @@ namespace GARNOLIA.API
             var exampleWebPartSettings = GetAddSettings(list.StaticName, dataBaseName, "Элемент успешно добавлен.");
             var addForm = GetAddForm(list);
             var addFormPartial = GetAddFormPartial(addForm);
-            var exampleWebPart = GetWebPartAdd(exampleWebPartSettings, addFormPartial);
-            return exampleWebPart;
+            return GetWebPartAdd(exampleWebPartSettings, addFormPartial);
         }
 
         public static string GetExampleUploadFile(string dataBaseName, ListData list)
@@ -151,8 +146,7 @@ namespace GARNOLIA.API
             var exampleWebPartSettings = GetUploadSettings(list.StaticName, dataBaseName, "Файл загружен.");
             var uploadForm = GetUploadForm(list);
             var uploadFormPartial = GetUploadFormPartial(uploadForm);
-            var exampleWebPart = GetWebPartUpload(exampleWebPartSettings, uploadFormPartial);
-            return exampleWebPart;
+            return GetWebPartUpload(exampleWebPartSettings, uploadFormPartial);
         }
 
         private static string GetWebPartList(string settings, string xsl)
@@ -173,22 +167,20 @@ namespace GARNOLIA.API
             attributesList.Add(string.Format(ATTRIBUTE_PATTERN, "cmswebpart", type));
             attributesList.Add(string.Format(ATTRIBUTE_PATTERN, "cmswebpartid", Guid.NewGuid().ToString()));
             var attributes = string.Join(" ", attributesList);
-            var webPart = string.Format(WEB_PART_PATTERN, attributes, partials);
-            return webPart;
+            return string.Format(WEB_PART_PATTERN, attributes, partials);
         }
 
         private static string GetListSettings(string listname, string databasename, bool isDocumentLibrary, int itemsinpage, string queryWhere, string orderBy)
         {
             queryWhere = string.Format("<!--{0}-->", queryWhere);
             var settingsPattern = GetSettingsItemPattern();
-            var settings = GetSettings(new List<string> { 
+            return GetSettings(new List<string> { 
                 string.Format(settingsPattern, "listname", listname)
                 , string.Format(settingsPattern, "databasename", databasename)
                 , string.Format(settingsPattern, "isdocumentlibrary", isDocumentLibrary)
                 , string.Format(settingsPattern, "itemsinpage", itemsinpage)
                 , string.Format(settingsPattern, "query", queryWhere)
                 , string.Format(settingsPattern, "orderby", orderBy) });
-            return settings;
         }
 
         private static string GetListSettingsQuery()
@@ -197,36 +189,32 @@ namespace GARNOLIA.API
             var now = DateTime.Now;
             min = SQLQueryValue.GetSQLDate(now.Subtract(new TimeSpan(300, 0, 0, 0, 0)));
             max = SQLQueryValue.GetSQLDate(DateTime.Now.Add(new TimeSpan(300, 0, 0, 0, 0)));
-            var queryWhere = string.Format(SETTINGS_QUERY_PATTERN, min, max);
-            return queryWhere;
+            return string.Format(SETTINGS_QUERY_PATTERN, min, max);
         }
 
         private static string GetAddSettings(string listname, string databasename, string addmessage)
         {
             var settingsPattern = GetSettingsItemPattern();
-            var settings = GetSettings(new List<string> { 
+            return GetSettings(new List<string> { 
                 string.Format(settingsPattern, "listname", listname)
                 , string.Format(settingsPattern, "databasename", databasename)
                 , string.Format(settingsPattern, "addmessage", addmessage) });
-            return settings;
         }
 
         private static string GetUploadSettings(string listname, string databasename, string addmessage)
         {
             var settingsPattern = GetSettingsItemPattern();
-            var settings = GetSettings(new List<string> { 
+            return GetSettings(new List<string> { 
                 string.Format(settingsPattern, "listname", listname)
                 , string.Format(settingsPattern, "databasename", databasename)
                 , string.Format(settingsPattern, "addmessage", addmessage) });
-            return settings;
         }
 
         private static string GetSettings(List<string> settingsItemsList) 
         {
             var settingsPattern = GetSettingsPattern();
             var settingsItemsListAsString = string.Join(" ", settingsItemsList);
-            var settings = string.Format(settingsPattern, settingsItemsListAsString);
-            return settings;
+            return string.Format(settingsPattern, settingsItemsListAsString);
         }
 
         private static string GetSettingsPattern() 
@@ -234,14 +222,12 @@ namespace GARNOLIA.API
             List<string> attributesList = new List<string>();
             attributesList.Add(string.Format(ATTRIBUTE_PATTERN, "cmspartial", "settings"));
             var attributes = string.Join(" ", attributesList);
-            var settingsPattern = string.Format(SETTINGS_PATTERN, attributes);
-            return settingsPattern;
+            return string.Format(SETTINGS_PATTERN, attributes);
         }
 
         private static string GetSettingsItemPattern()
         {
-            var settingsItemPattern = string.Format(SETTINGS_ITEM_PATTERN, "cmssettings");
-            return settingsItemPattern;
+            return string.Format(SETTINGS_ITEM_PATTERN, "cmssettings");
         }
 
         private static string GetXSLPartial(string xsl)
@@ -249,8 +235,7 @@ namespace GARNOLIA.API
             List<string> attributesList = new List<string>();
             attributesList.Add(string.Format(ATTRIBUTE_PATTERN, "cmspartial", "xslt"));
             var attributes = string.Join(" ", attributesList);
-            var partial = string.Format(PARTIAL_PATTERN, attributes, xsl);
-            return partial;
+            return string.Format(PARTIAL_PATTERN, attributes, xsl);
         }
 
         private static string GetXSLListNoPages(ListData list)
@@ -265,8 +250,7 @@ namespace GARNOLIA.API
             {
                 headXsl += GetXSLHead(column.Title);
             }
-            string xsl = GetXSL(headXsl, itemsXsl, string.Empty, string.Empty);
-            return xsl;
+            return GetXSL(headXsl, itemsXsl, string.Empty, string.Empty);
         }
 
         private static string GetXSLListWithPages(ListData list)
@@ -283,26 +267,22 @@ namespace GARNOLIA.API
             }
             string xslPages = GetXSLPages();
             string xslPagesTemplate = GetXSLPagesTemplate();
-            string xsl = GetXSL(headXsl, itemsXsl, xslPages, xslPagesTemplate);
-            return xsl;
+            return GetXSL(headXsl, itemsXsl, xslPages, xslPagesTemplate);
         }
 
         private static string GetXSL(string head, string items, string pages, string pagesTemplate)
         {
-            string xsl = string.Format(XSL_LIST_PATTERN, head, items, pages, pagesTemplate);
-            return xsl;
+            return string.Format(XSL_LIST_PATTERN, head, items, pages, pagesTemplate);
         }
 
         private static string GetXSLItem(string field)
         {
-            string xsl = string.Format(XSL_LIST_ITEM_PATTERN, field);
-            return xsl;
+            return string.Format(XSL_LIST_ITEM_PATTERN, field);
         }
 
         private static string GetXSLHead(string title)
         {
-            string xsl = string.Format(XSL_LIST_HEAD_PATTERN, title);
-            return xsl;
+            return string.Format(XSL_LIST_HEAD_PATTERN, title);
         }
 
         private static string GetXSLPages()
@@ -320,8 +300,7 @@ namespace GARNOLIA.API
             List<string> attributesList = new List<string>();
             attributesList.Add(string.Format(ATTRIBUTE_PATTERN, "cmspartial", "html"));
             var attributes = string.Join(" ", attributesList);
-            var partial = string.Format(PARTIAL_PATTERN, attributes, addForm);
-            return partial;
+            return string.Format(PARTIAL_PATTERN, attributes, addForm);
         }
 
         private static string GetUploadFormPartial(string addForm)
@@ -329,8 +308,7 @@ namespace GARNOLIA.API
             List<string> attributesList = new List<string>();
             attributesList.Add(string.Format(ATTRIBUTE_PATTERN, "cmspartial", "html"));
             var attributes = string.Join(" ", attributesList);
-            var partial = string.Format(PARTIAL_PATTERN, attributes, addForm);
-            return partial;
+            return string.Format(PARTIAL_PATTERN, attributes, addForm);
         }
 
         private static string GetAddForm(ListData list)
@@ -340,15 +318,13 @@ namespace GARNOLIA.API
             {
                 formItems += GetAddItem(column.StaticName, column.Title, column.Type);
             }
-            var formPart = string.Format(ADD_FORM_PATTERN, formItems);
-            return formPart;
+            return string.Format(ADD_FORM_PATTERN, formItems);
         }
 
         private static string GetAddItem(string name, string title, SQLColumnType type) 
         {
             var htmlItem = GetAddItemInput(name, type);
-            var itemPart = string.Format(ADD_FORM_ITEM_PATTERN, title, htmlItem);
-            return itemPart;
+            return string.Format(ADD_FORM_ITEM_PATTERN, title, htmlItem);
         }
 
         private static string GetAddItemInput(string name, SQLColumnType type) 
