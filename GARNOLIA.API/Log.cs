@@ -77,8 +77,7 @@ namespace GARNOLIA.API
         public static string[] GetLogs(string searchText, int maxLogFiles)
         {
             var searchDirectory = new FileInfo(_Settings.FileName).Directory.FullName;
-            var logs = LogReader.Search(searchDirectory, searchText, maxLogFiles);
-            return logs;
+            return LogReader.Search(searchDirectory, searchText, maxLogFiles);
         }
 
         private static object _lockAddLog = new object();
@@ -162,8 +161,7 @@ namespace GARNOLIA.API
                     return false;
 
                 var fileInfo = new FileInfo(_Settings.FileName);
-                var isBadLogFile = fileInfo.Length > _Settings.FileSize;
-                return isBadLogFile;
+                return fileInfo.Length > _Settings.FileSize;
             }
 
             private static void BackUpLogFile()
@@ -199,8 +197,7 @@ namespace GARNOLIA.API
                     }
                 }
 
-                var backUpLogFileName = string.Format("{0}/{1}{2}{3}", originalDir, safeFileName, maxIndex + 1, extension);
-                return backUpLogFileName;
+                return string.Format("{0}/{1}{2}{3}", originalDir, safeFileName, maxIndex + 1, extension);
             }
 
             private static void CheckLogFilesCount()
@@ -258,8 +255,7 @@ namespace GARNOLIA.API
             public static string[] Search(string dir, string searchText, int maxLogFiles)
             {
                 var logFiles = GetLogsFiles(dir, maxLogFiles);
-                var logsLines = SearchInFiles(searchText, logFiles);
-                return logsLines;
+                return SearchInFiles(searchText, logFiles);
             }
 
             private static string[] SearchInFiles(string searchText, List<FileInfo> logFiles)
@@ -302,8 +298,7 @@ namespace GARNOLIA.API
             private static string[] SearchInFile(string file, string searchText)
             {
                 var lines = GetLogLines(file);
-                var results = SearchInLines(lines, searchText);
-                return results;
+                return SearchInLines(lines, searchText);
             }
 
             private static string[] GetLogLines(string file)
@@ -314,8 +309,7 @@ namespace GARNOLIA.API
                     using (StreamReader reader = new StreamReader(fs))
                     {
                         var fileData = reader.ReadToEnd();
-                        var lines = fileData.Split('\n');
-                        return lines;
+                        return fileData.Split('\n');
                     }
                 }
                 catch
@@ -325,8 +319,7 @@ namespace GARNOLIA.API
 
             private static string[] SearchInLines(string[] lines, string searchText)
             {
-                var results = lines.Where(x => IsLineHaveSearchText(x, searchText)).Select(x => GetLineSearchResult(x, searchText)).ToArray();
-                return results;
+                return lines.Where(x => IsLineHaveSearchText(x, searchText)).Select(x => GetLineSearchResult(x, searchText)).ToArray();
             }
 
             private static bool IsLineHaveSearchText(string line, string searchText)
@@ -334,8 +327,7 @@ namespace GARNOLIA.API
                 if (string.IsNullOrEmpty(searchText))
                     return true;
 
-                var result = line.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) != -1;
-                return result;
+                return line.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) != -1;
             }
 
             private static string GetLineSearchResult(string line, string searchText)
