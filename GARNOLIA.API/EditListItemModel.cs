@@ -25,8 +25,7 @@ namespace GARNOLIA.API
                     item.Type = AllDataColumns.GetSystemColumnType(columnName);
                 }
                 else item.Type = SQLColumnType.Unknown;
-                var value = row[column];
-                item.Value = value;
+                item.Value = row[column];
 
                 parsedItems.Add(item);
             }
