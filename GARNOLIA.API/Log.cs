@@ -291,8 +291,7 @@ namespace GARNOLIA.API
                     logFiles.Add(new FileInfo(backupLogFile));
                 }
 
-                logFiles = logFiles.OrderByDescending(x => x.LastWriteTime).Take(maxLogFiles).OrderBy(x => x.LastWriteTime).ToList();
-                return logFiles;
+                return logFiles.OrderByDescending(x => x.LastWriteTime).Take(maxLogFiles).OrderBy(x => x.LastWriteTime).ToList();
             }
 
             private static string[] SearchInFile(string file, string searchText)
