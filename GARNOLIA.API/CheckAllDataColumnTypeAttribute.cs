@@ -20,8 +20,7 @@ namespace GARNOLIA.API
             
             if (!canParseType)
             {
-                var errorMessage = FormatErrorMessage(type);
-                return new ValidationResult(errorMessage);
+                return new ValidationResult(FormatErrorMessage(type));
             }
 
             return ValidationResult.Success;

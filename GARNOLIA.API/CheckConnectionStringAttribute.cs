@@ -18,8 +18,7 @@ namespace GARNOLIA.API
             
             if (!isTrue)
             {
-                var errorMessage = FormatErrorMessage(validationContext.DisplayName);
-                return new ValidationResult(errorMessage);
+                return new ValidationResult(FormatErrorMessage(validationContext.DisplayName));
             }
 
             return ValidationResult.Success;

@@ -21,9 +21,7 @@ namespace GARNOLIA.API
 
                 if (!isValid)
                 {
-                    string errorMsg = FormatErrorMessage(validationContext.DisplayName);
-
-                    return new ValidationResult(errorMsg);
+                    return new ValidationResult(FormatErrorMessage(validationContext.DisplayName));
                 }
             }
 

@@ -19,8 +19,7 @@ namespace GARNOLIA.API
                 var isExists = Patterns.IsPatternExists(namePattern);
                 if (isExists)
                 {
-                    var errorMessage = FormatErrorMessage(string.Empty);
-                    return new ValidationResult(errorMessage);
+                    return new ValidationResult(FormatErrorMessage(string.Empty));
                 }
             }
 

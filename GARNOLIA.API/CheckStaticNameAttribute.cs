@@ -16,16 +16,14 @@ namespace GARNOLIA.API
         {
             if (value == null)
             {
-                var errorMessage = FormatErrorMessage(validationContext.DisplayName);
-                return new ValidationResult(errorMessage);
+                return new ValidationResult(FormatErrorMessage(validationContext.DisplayName));
             }
             var name = (string)value;
             var reg = new Regex("^[\\da-z]*$", RegexOptions.IgnoreCase);
             var isValid = reg.IsMatch(name);
             if (!isValid)
             {
-                var errorMessage = FormatErrorMessage(validationContext.DisplayName);
-                return new ValidationResult(errorMessage);
+                return new ValidationResult(FormatErrorMessage(validationContext.DisplayName));
             }
 
             return ValidationResult.Success;

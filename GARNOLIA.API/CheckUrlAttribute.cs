@@ -21,8 +21,7 @@ namespace GARNOLIA.API
                 var isTrue = FilesUtilites.IsTrueUrlPath(url);
                 if (!isTrue)
                 {
-                    var errorMessage = FormatErrorMessage(validationContext.DisplayName);
-                    return new ValidationResult(errorMessage);
+                    return new ValidationResult(FormatErrorMessage(validationContext.DisplayName));
                 }
             }
 
