@@ -39,17 +39,17 @@ namespace GARNOLIA.DataBase
 
         internal const int columnNvarchar255Count = 20;
         internal const int columnNvarcharMAXCount = 10;
-        internal const int columnNvarcharIntCount = 10;
-        internal const int columnNvarcharFloatCount = 10;
-        internal const int columnNvarcharBitCount = 10;
-        internal const int columnNvarcharDatetimeCount = 10;
+        internal const int columnIntCount = 10;
+        internal const int columnFloatCount = 10;
+        internal const int columnBitCount = 10;
+        internal const int columnDatetimeCount = 10;
 
         internal const string columnNvarchar255Name = "nvarchar255";
         internal const string columnNvarcharMAXName = "nvarcharMAX";
-        internal const string columnNvarcharIntName = "int";
-        internal const string columnNvarcharFloatName = "float";
-        internal const string columnNvarcharBitName = "bit";
-        internal const string columnNvarcharDatetimeName = "datetime";
+        internal const string columnIntName = "int";
+        internal const string columnFloatName = "float";
+        internal const string columnBitName = "bit";
+        internal const string columnDatetimeName = "datetime";
 
         internal static string GetAllDataColumnName(
             List<ListColumnBase> allColumns, ListColumnBase newColumn)
@@ -58,10 +58,10 @@ namespace GARNOLIA.DataBase
             int columnsCount = 0;
             if (newColumn.Type == SQLColumnType.String) { startColumnName = columnNvarchar255Name; columnsCount = columnNvarchar255Count; }
             if (newColumn.Type == SQLColumnType.Text) { startColumnName = columnNvarcharMAXName; columnsCount = columnNvarcharMAXCount; }
-            if (newColumn.Type == SQLColumnType.Int) { startColumnName = columnNvarcharIntName; columnsCount = columnNvarcharIntCount; }
-            if (newColumn.Type == SQLColumnType.Float) { startColumnName = columnNvarcharFloatName; columnsCount = columnNvarcharFloatCount; }
-            if (newColumn.Type == SQLColumnType.Bool) { startColumnName = columnNvarcharBitName; columnsCount = columnNvarcharBitCount; }
-            if (newColumn.Type == SQLColumnType.DateTime) { startColumnName = columnNvarcharDatetimeName; columnsCount = columnNvarcharDatetimeCount; }
+            if (newColumn.Type == SQLColumnType.Int) { startColumnName = columnIntName; columnsCount = columnIntCount; }
+            if (newColumn.Type == SQLColumnType.Float) { startColumnName = columnFloatName; columnsCount = columnFloatCount; }
+            if (newColumn.Type == SQLColumnType.Bool) { startColumnName = columnBitName; columnsCount = columnBitCount; }
+            if (newColumn.Type == SQLColumnType.DateTime) { startColumnName = columnDatetimeName; columnsCount = columnDatetimeCount; }
 
             int columnIndex = GetNewColumnIndex(allColumns, newColumn, startColumnName, columnsCount);
             string columnName = string.Format("{0}_{1}", startColumnName, columnIndex);

@@ -107,10 +107,10 @@ namespace GARNOLIA.DataBase
             // plus 7 fixed ones make 77 statements.
             allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarchar255, AllDataColumns.columnNvarchar255Count, "nvarchar255"));
             allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, nvarcharMax, AllDataColumns.columnNvarcharMAXCount, "nvarcharMAX"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, intColumn, AllDataColumns.columnNvarcharIntCount, "int"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, floatColumn, AllDataColumns.columnNvarcharFloatCount, "float"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, bitColumn, AllDataColumns.columnNvarcharBitCount, "bit"));
-            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, datetimeColumn, AllDataColumns.columnNvarcharDatetimeCount, "datetime"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, intColumn, AllDataColumns.columnIntCount, "int"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, floatColumn, AllDataColumns.columnFloatCount, "float"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, bitColumn, AllDataColumns.columnBitCount, "bit"));
+            allDataColumns.AddRange(GetColumnQueryAllData(addColumnPattern, datetimeColumn, AllDataColumns.columnDatetimeCount, "datetime"));
 
             return allDataColumns;
         }
