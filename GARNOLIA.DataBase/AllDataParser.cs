@@ -27,9 +27,9 @@ namespace GARNOLIA.DataBase
             return correctedQuery;
         }
 
-        internal static void CheckColumns(ListsValues.ListValues dt, List<ListColumnBase> listColumns)
+        internal static void CheckColumns(ListsValues.ListValues listValues, List<ListColumnBase> listColumns)
         {
-            foreach (var column in dt.Columns.Items)
+            foreach (var column in listValues.Columns.Items)
             {
                 var columns = listColumns.Where(x => x.AllDataColumnName == column.Name);
                 if (columns.Count() > 0)
@@ -46,13 +46,13 @@ namespace GARNOLIA.DataBase
             {
                 int startIndex = pageIndex != -1 ? (pageIndex - 1) * itemsInPage : 0;
                 int itemIndex = 0;
-                var _ItemType = typeof(T);
+                var itemType = typeof(T);
                 var result = new List<T>();
 
-                var constructor = _ItemType.GetConstructor(new Type[]{});
+                var constructor = itemType.GetConstructor(new Type[]{});
                 if (constructor == null)
                 {
-                    throw new Exception(string.Format("Class '{0}' not have default constructor.", _ItemType));
+                    throw new Exception(string.Format("Class '{0}' not have default constructor.", itemType));
                 }
 
                 var schemaTable = reader.GetSchemaTable();
@@ -94,7 +94,7 @@ namespace GARNOLIA.DataBase
                             }
                         }
 
-                        var listSpecificPropertyes = Propertyes.GetAllDataItemPropertyesNoBase(_ItemType);
+                        var listSpecificPropertyes = Propertyes.GetAllDataItemPropertyesNoBase(itemType);
                         foreach (var prop in listSpecificPropertyes)
                         {
                             AllDataItemAttribute attr = prop.GetCustomAttribute(
@@ -132,9 +132,9 @@ namespace GARNOLIA.DataBase
             }
         }
 
-        internal static void DecodeValues(ListsValues.ListValues dt)
+        internal static void DecodeValues(ListsValues.ListValues listValues)
         {
-            foreach (var values in dt.Rows)
+            foreach (var values in listValues.Rows)
             {
                 foreach (var value in values.Values)
                 {
@@ -149,18 +149,18 @@ namespace GARNOLIA.DataBase
             }
         }
 
-        internal static void SelectPage(ListsValues.ListValues dt, GetListItemsData getData)
+        internal static void SelectPage(ListsValues.ListValues listValues, GetListItemsData getData)
         {
             if (getData.PageIndex != -1 && getData.ItemsInPage != -1)
             {
                 int start = (getData.PageIndex - 1) * getData.ItemsInPage;
-                if (start < dt.Rows.Count)
+                if (start < listValues.Rows.Count)
                 {
-                    dt.Rows = dt.Rows.Skip(start).Take(getData.ItemsInPage).ToList();
+                    listValues.Rows = listValues.Rows.Skip(start).Take(getData.ItemsInPage).ToList();
                 }
                 else
                 {
-                    dt.Rows.Clear();
+                    listValues.Rows.Clear();
                 }
             }
         }
