@@ -2,9 +2,9 @@ namespace GARNOLIA.DataBase.ListsValues
 {
 	public class ListValue
 	{
-		public ListValue(object listValue, ListColumn column)
+		public ListValue(object value, ListColumn column)
 		{
-			Value = listValue;
+			Value = value;
 			Column = column;
 		}
 

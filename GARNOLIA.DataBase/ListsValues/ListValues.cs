@@ -12,11 +12,11 @@ namespace GARNOLIA.DataBase.ListsValues
 			ListValues res = new ListValues();
 			foreach (DataRow row in dt.Rows)
 			{
-				ListValueCollection value = res.AddNewRow();
+				ListValueCollection listRow = res.AddNewRow();
 				foreach (DataColumn column in dt.Columns)
 				{
 					ListColumn listColumn = res.Columns.CheckAndGetColumn(column.ColumnName);
-					value[listColumn].Value = row[column];
+					listRow[listColumn].Value = row[column];
 				}
 			}
 			return res;
