@@ -209,10 +209,10 @@ namespace GARNOLIA.DataBase
             // callers get no per-row result; otherwise the query's scalar is read as a long.
             // Example: three rows give -1, one row gives the scalar, and zero rows also take the
             // scalar branch because the test is Count > 1.
-            var mustCleared = listValues.Rows.Count > 1;
+            var insertMany = listValues.Rows.Count > 1;
             var query = AllDataSQLQueryBuilder.GetSQLQueryAddListItems(listValues, list, _Parent.Config.TableAllDataName);
 
-            if (mustCleared)
+            if (insertMany)
             {
                 _Parent.DatabaseAccess.ExecuteQuery(query);
                 return -1;
@@ -783,16 +783,16 @@ namespace GARNOLIA.DataBase
             var values = new ListValues();
             // Builds a single-row ListValues, getting each column through CheckAndGetColumn so the
             // value can be set on the new row by column.
-            var value = values.AddNewRow();
-            var dataName = values.Columns.CheckAndGetColumn("IsFolder");
-            value[dataName].Value = true;
+            var row = values.AddNewRow();
+            var column = values.Columns.CheckAndGetColumn("IsFolder");
+            row[column].Value = true;
 
-            dataName = values.Columns.CheckAndGetColumn("FolderName");
-            value[dataName].Value = folder.Name;
+            column = values.Columns.CheckAndGetColumn("FolderName");
+            row[column].Value = folder.Name;
 
-            dataName = values.Columns.CheckAndGetColumn("Folder");
+            column = values.Columns.CheckAndGetColumn("Folder");
             // Folder holds the parent path, which is how later child lookups find this row.
-            value[dataName].Value = folder.ParentFolder;
+            row[column].Value = folder.ParentFolder;
 
             // Being one row, this goes down the scalar branch of AddListItems, so the scalar is
             // returned instead of -1.
@@ -1029,11 +1029,11 @@ namespace GARNOLIA.DataBase
             // Subfolders are deleted depth-first before this folder's items, so each level's items
             // and folder row are handled by its own recursive call.
             var folders = GetFoldersInFolder(listData, folder.FullFolder);
-            foreach (var folderInfo in folders.Rows)
+            foreach (var childFolderValue in folders.Rows)
             {
                 // The child's info is rebuilt from its FolderName and Folder columns, both cast to
                 // string.
-                var itemFolder = new AllDataFolderInfo((string)folderInfo["FolderName"].Value, (string)folderInfo["Folder"].Value);
+                var itemFolder = new AllDataFolderInfo((string)childFolderValue["FolderName"].Value, (string)childFolderValue["Folder"].Value);
                 DeleteFolder(listData, itemFolder);
             }
 
@@ -1132,9 +1132,9 @@ namespace GARNOLIA.DataBase
             var id = (long)folderValue["Id"].Value;
 
             var folders = GetDeletedFolders(listData, folder.FullFolder);
-            foreach (var folderInfo in folders.DeletedItems.Rows)
+            foreach (var childFolderValue in folders.DeletedItems.Rows)
             {
-                var itemFolder = new AllDataFolderInfo((string)folderInfo["FolderName"].Value, (string)folderInfo["Folder"].Value);
+                var itemFolder = new AllDataFolderInfo((string)childFolderValue["FolderName"].Value, (string)childFolderValue["Folder"].Value);
                 ClearDeletedFolder(listData, itemFolder);
             }
 

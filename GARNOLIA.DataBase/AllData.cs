@@ -907,12 +907,12 @@ namespace GARNOLIA.DataBase
         {
             // Takes the first row of the typed folder query; an empty result throws rather than
             // returning a default value.
-            var listValues = this.GetFolders<T>(folder);
+            var folders = this.GetFolders<T>(folder);
 
-            if (listValues.Count == 0)
+            if (folders.Count == 0)
                 throw new Exception("Folder not found.");
 
-            return listValues[0];
+            return folders[0];
         }
 
         /// <summary>
