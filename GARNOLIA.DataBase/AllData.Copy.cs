@@ -61,8 +61,7 @@ namespace GARNOLIA.DataBase
         {
             // Runs the query text as given and returns the raw DataTable, without the decoding,
             // column checks or paging that the list readers apply.
-            var data = _Parent.DatabaseAccess.GetData(query);
-            return data;
+            return _Parent.DatabaseAccess.GetData(query);
         }
 
         //Exists
@@ -77,8 +76,7 @@ namespace GARNOLIA.DataBase
             // Goes through the paged typed reader with a default GetListItemsData and only rows
             // that are not deleted, so the answer is true when that read yields at least one item.
             var items = GetItems(query);
-            var result = items.Count > 0;
-            return result;
+            return items.Count > 0;
         }
 
         /// <summary>
@@ -120,8 +118,7 @@ namespace GARNOLIA.DataBase
             // Reads only rows that are not deleted, with the default paging of GetListItemsData,
             // and counts the rows left after the page is selected.
             var items = GetListItems(listData, queryData);
-            var result = items.Rows.Count > 0;
-            return result;
+            return items.Rows.Count > 0;
         }
 
         //Create new item
@@ -156,8 +153,7 @@ namespace GARNOLIA.DataBase
         {
             // Only stamps ListId on an empty object; nothing reaches the database until the object
             // is passed to AddItem or AddItems.
-            T newItem = GetNewListItemStatic<T>(listId);
-            return newItem;
+            return GetNewListItemStatic<T>(listId);
         }
 
         //Add
@@ -172,8 +168,7 @@ namespace GARNOLIA.DataBase
         {
             // Wraps the item in a one-element array, so the single-row branch of AddListItems runs
             // and its scalar result is returned.
-            var result = AddItems(new[] { newItem });
-            return result;
+            return AddItems(new[] { newItem });
         }
 
         /// <summary>
@@ -189,8 +184,7 @@ namespace GARNOLIA.DataBase
             // ListValues.Parse turns the objects into rows.
             var list = _Parent.Lists.GetList<T>();
             var listValues = ListValues.Parse(newItems);
-            var result = AddListItems(listValues, list);
-            return result;
+            return AddListItems(listValues, list);
         }
 
         public long AddListItem(ListValueCollection values, ListData list)
@@ -199,8 +193,7 @@ namespace GARNOLIA.DataBase
             // rows, taking the single-row branch.
             var listValues = new ListValues();
             listValues.Rows.Add(values);
-            var result = AddListItems(listValues, list);
-            return result;
+            return AddListItems(listValues, list);
         }
 
         public long AddListItems(ListValues listValues, ListData list)
@@ -218,8 +211,7 @@ namespace GARNOLIA.DataBase
                 return -1;
             }
 
-            var result = _Parent.DatabaseAccess.ExecuteScalarLong(query);
-            return result;
+            return _Parent.DatabaseAccess.ExecuteScalarLong(query);
         }
 
         //Get Items
@@ -233,8 +225,7 @@ namespace GARNOLIA.DataBase
         {
             // Starts from an empty SQLinq<T> query, so only the conditions in getData filter the
             // result.
-            var result = GetItems(new SQLinq<T>(), getData);
-            return result;
+            return GetItems(new SQLinq<T>(), getData);
         }
 
         /// <summary>
@@ -249,8 +240,7 @@ namespace GARNOLIA.DataBase
             if (getData == null)
                 getData = new GetListItemsData();
             // Public typed reads always see only items that are not deleted.
-            var result = GetItems(query, ItemsState.NotDeleted, getData);
-            return result;
+            return GetItems(query, ItemsState.NotDeleted, getData);
         }
 
         private AllDataItemsCollection<T> GetItems<T>(SQLinq<T> query, ItemsState itemsState, GetListItemsData getData = null)
@@ -286,8 +276,7 @@ namespace GARNOLIA.DataBase
         public ListValueCollection GetListItem(string listName, long itemId)
         {
             var list = _Parent.Lists[listName];
-            var result = GetListItem(list, itemId);
-            return result;
+            return GetListItem(list, itemId);
         }
 
         /// <summary>
@@ -299,8 +288,7 @@ namespace GARNOLIA.DataBase
         public ListValueCollection GetListItem(int listId, long itemId)
         {
             var list = _Parent.Lists.GetListById(listId);
-            var result = GetListItem(list, itemId);
-            return result;
+            return GetListItem(list, itemId);
         }
 
         /// <summary>
@@ -341,8 +329,7 @@ namespace GARNOLIA.DataBase
             if (getData == null)
                 getData = new GetListItemsData();
             var list = _Parent.Lists[listName];
-            var result = GetListItems(list, getData);
-            return result;
+            return GetListItems(list, getData);
         }
 
         /// <summary>
@@ -355,8 +342,7 @@ namespace GARNOLIA.DataBase
             if (getData == null)
                 getData = new GetListItemsData();
             var list = _Parent.Lists.GetListById(listId);
-            var result = GetListItems(list, getData);
-            return result;
+            return GetListItems(list, getData);
         }
 
         /// <summary>
@@ -370,8 +356,7 @@ namespace GARNOLIA.DataBase
                 getData = new GetListItemsData();
             // Fixes the state to NotDeleted; deleted rows are read only through GetDeletedItem and
             // the GetDeletedItems overloads.
-            var result = GetListItems(listData, ItemsState.NotDeleted, getData);
-            return result;
+            return GetListItems(listData, ItemsState.NotDeleted, getData);
         }
 
         private ListValues GetListItems(ListData listData, ItemsState itemsState, GetListItemsData getData = null)
@@ -568,8 +553,7 @@ namespace GARNOLIA.DataBase
             };
             // Returns the ListValues itself, which is empty when no deleted row has that id;
             // unlike GetListItem, no null comes back.
-            var result = GetListItems(listData, ItemsState.Deleted, getData);
-            return result;
+            return GetListItems(listData, ItemsState.Deleted, getData);
         }
 
         /// <summary>
@@ -584,12 +568,11 @@ namespace GARNOLIA.DataBase
             var items = GetListItems(listData, ItemsState.Deleted, getData);
             // Pairs the rows with their list so callers of GetDeletedItemsFromAllLists can tell
             // which list each group came from.
-            var result = new DeletedListItemsData
+            return new DeletedListItemsData
             {
                 DeletedItems = items,
                 List = listData
             };
-            return result;
         }
 
         /// <summary>
@@ -667,8 +650,7 @@ namespace GARNOLIA.DataBase
             // days ago is older than the cutoff and matches, while one modified 29 days ago does
             // not.
             var expiredDate = DateTime.Now - expiredTimeSpan;
-            var result = new SQLQueryWhereItem("ModifyDate", expiredDate, SQLColumnType.DateTime, "<");
-            return result;
+            return new SQLQueryWhereItem("ModifyDate", expiredDate, SQLColumnType.DateTime, "<");
         }
 
         private SQLQueryWhereItems GetListsWhere(ListDataCollection lists)
@@ -752,8 +734,7 @@ namespace GARNOLIA.DataBase
             // Otherwise the folder exists when at least one live row has IsFolder set, the same
             // FolderName and the same parent in Folder.
             var folders = GetFolders(listData, folder);
-            var result = folders.Rows.Count > 0;
-            return result;
+            return folders.Rows.Count > 0;
         }
 
         /// <summary>
@@ -796,8 +777,7 @@ namespace GARNOLIA.DataBase
 
             // Being one row, this goes down the scalar branch of AddListItems, so the scalar is
             // returned instead of -1.
-            var id = AddListItems(values, listData);
-            return id;
+            return AddListItems(values, listData);
         }
 
         /// <summary>
@@ -811,8 +791,7 @@ namespace GARNOLIA.DataBase
             // Returns only folder rows directly under the given path, through the paged typed
             // reader.
             var query = GetFolderInFolderData(folder);
-            var result = GetItems<T>(query);
-            return result;
+            return GetItems<T>(query);
         }
 
         /// <summary>
@@ -824,8 +803,7 @@ namespace GARNOLIA.DataBase
         public ListValues GetFoldersInFolder(ListData listData, string folder)
         {
             var query = GetFolderInFolderData(folder);
-            var result = GetListItems(listData, query);
-            return result;
+            return GetListItems(listData, query);
         }
 
         private GetListItemsData GetFolderInFolderData(string folder)
@@ -851,8 +829,7 @@ namespace GARNOLIA.DataBase
         public T GetFolder<T>(string folder)
         {
             var folderInfo = new AllDataFolderInfo(folder);
-            var result = GetFolder<T>(folderInfo);
-            return result;
+            return GetFolder<T>(folderInfo);
         }
 
         /// <summary>
@@ -902,15 +879,13 @@ namespace GARNOLIA.DataBase
         private AllDataItemsCollection<T> GetFolders<T>(AllDataFolderInfo folder)
         {
             var query = GetFolderData(folder);
-            var result = GetItems<T>(query);
-            return result;
+            return GetItems<T>(query);
         }
 
         private ListValues GetFolders(ListData listData, AllDataFolderInfo folder)
         {
             var query = GetFolderData(folder);
-            var result = GetListItems(listData, query);
-            return result;
+            return GetListItems(listData, query);
         }
 
         private GetListItemsData GetFolderData(AllDataFolderInfo folder)
@@ -1091,8 +1066,7 @@ namespace GARNOLIA.DataBase
         public DeletedListItemsData GetDeletedFolders<T>(string folder)
         {
             var query = GetFolderInFolderData(folder);
-            var result = GetDeletedItems<T>(query);
-            return result;
+            return GetDeletedItems<T>(query);
         }
 
         /// <summary>
@@ -1105,8 +1079,7 @@ namespace GARNOLIA.DataBase
         {
             // Same direct-children filter as GetFoldersInFolder, applied to deleted rows.
             var query = GetFolderInFolderData(folder);
-            var result = GetDeletedItems(listData, query);
-            return result;
+            return GetDeletedItems(listData, query);
         }
 
         /// <summary>

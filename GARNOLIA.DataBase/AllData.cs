@@ -60,8 +60,7 @@ namespace GARNOLIA.DataBase
             // The query text is passed through unchanged. No list condition or deleted-state
             // condition is added here, unlike the GetItems and GetListItems paths, so the rows may
             // come from any list.
-            var result = this._Parent.DatabaseAccess.GetData(query);
-            return result;
+            return this._Parent.DatabaseAccess.GetData(query);
         }
 
         /// <summary>
@@ -76,8 +75,7 @@ namespace GARNOLIA.DataBase
             // GetListItemsData and answers true when at least one came back; an empty result gives
             // false.
             var datas = this.GetItems<T>(query);
-            var result = datas.Count > 0;
-            return result;
+            return datas.Count > 0;
         }
 
         /// <summary>
@@ -118,8 +116,7 @@ namespace GARNOLIA.DataBase
             // GetListItems keeps the read limited to non-deleted rows of this list.
             var getData = new GetListItemsData() { QueryWhere = queryWhere };
             var listValues = this.GetListItems(listData, getData);
-            var result = listValues.Rows.Count > 0;
-            return result;
+            return listValues.Rows.Count > 0;
         }
 
         /// <summary>
@@ -153,8 +150,7 @@ namespace GARNOLIA.DataBase
         {
             // Instance wrapper over the static builder, so callers holding an AllData need no
             // access to the internal method.
-            var result = AllData.GetNewListItemStatic<T>(listId);
-            return result;
+            return AllData.GetNewListItemStatic<T>(listId);
         }
 
         /// <summary>
@@ -165,8 +161,7 @@ namespace GARNOLIA.DataBase
         {
             // Wraps the item in a one-element array. With exactly one row, AddListItems takes the
             // scalar path, so the value returned is the result of that single insert query.
-            var result = this.AddItems<T>(new T[] { newItem });
-            return result;
+            return this.AddItems<T>(new T[] { newItem });
         }
 
         /// <summary>
@@ -180,8 +175,7 @@ namespace GARNOLIA.DataBase
             // AddListItems.
             var list = this._Parent.Lists.GetList<T>();
             var listValues = ListValues.Parse(newItems);
-            var result = this.AddListItems(listValues, list);
-            return result;
+            return this.AddListItems(listValues, list);
         }
 
         /// <summary>
@@ -195,8 +189,7 @@ namespace GARNOLIA.DataBase
             // means the scalar result of the insert is returned.
             var listValues = new ListValues();
             listValues.Rows.Add(values);
-            var result = this.AddListItems(listValues, list);
-            return result;
+            return this.AddListItems(listValues, list);
         }
 
         /// <summary>
@@ -224,8 +217,7 @@ namespace GARNOLIA.DataBase
             {
                 // Whatever long ExecuteScalarLong reads is passed straight back; AddFolder returns
                 // this same value as the id of the folder it creates.
-                var result = this._Parent.DatabaseAccess.ExecuteScalarLong(queryString);
-                return result;
+                return this._Parent.DatabaseAccess.ExecuteScalarLong(queryString);
             }
         }
 
@@ -305,8 +297,7 @@ namespace GARNOLIA.DataBase
         public ListValueCollection GetListItem(String listName, Int64 itemId)
         {
             var list = this._Parent.Lists[listName];
-            var result = this.GetListItem(list, itemId);
-            return result;
+            return this.GetListItem(list, itemId);
         }
 
         /// <summary>
@@ -319,8 +310,7 @@ namespace GARNOLIA.DataBase
             // Resolves the list by id through GetListById and then reads it exactly like the name
             // overload.
             var list = this._Parent.Lists.GetListById(listId);
-            var result = this.GetListItem(list, itemId);
-            return result;
+            return this.GetListItem(list, itemId);
         }
 
         /// <summary>
@@ -357,9 +347,7 @@ namespace GARNOLIA.DataBase
             // collections rather than typed objects.
             var list = this._Parent.Lists[listName];
 
-            var result = this.GetListItems(list, getData);
-
-            return result;
+            return this.GetListItems(list, getData);
         }
 
         /// <summary>
@@ -375,9 +363,7 @@ namespace GARNOLIA.DataBase
             // Same as the name overload, but the list is found by its id.
             var list = this._Parent.Lists.GetListById(listId);
 
-            var result = this.GetListItems(list, getData);
-
-            return result;
+            return this.GetListItems(list, getData);
         }
 
         /// <summary>
@@ -593,8 +579,7 @@ namespace GARNOLIA.DataBase
             // ListValues that is empty when the id is not in the deleted state in this list.
             var queryWhere = new List<SQLQueryWhereElement>() { new SQLQueryWhereItem("Id", id, SQLColumnType.Int, "=") };
             var getData = new GetListItemsData() { QueryWhere = queryWhere };
-            var result = this.GetListItems(listData, ItemsState.Deleted, getData);
-            return result;
+            return this.GetListItems(listData, ItemsState.Deleted, getData);
         }
 
         /// <summary>
@@ -611,8 +596,7 @@ namespace GARNOLIA.DataBase
             // list so each result says which list its rows came from.
             var deletedItems = this.GetListItems(listData, ItemsState.Deleted, getData);
 
-            var result = new DeletedListItemsData() { DeletedItems = deletedItems, List = listData };
-            return result;
+            return new DeletedListItemsData() { DeletedItems = deletedItems, List = listData };
         }
 
         /// <summary>
@@ -699,10 +683,8 @@ namespace GARNOLIA.DataBase
         {
             // Uses local time from DateTime.Now, so ModifyDate is compared as local time. The
             // strict "<" keeps a row whose ModifyDate equals the cutoff exactly.
-            var now = DateTime.Now;
-            var deleteItemTime = now - expiredTimeSpan;
-            var query = new SQLQueryWhereItem("ModifyDate", deleteItemTime, SQLColumnType.DateTime, "<");
-            return query;
+            var deleteItemTime = DateTime.Now - expiredTimeSpan;
+            return new SQLQueryWhereItem("ModifyDate", deleteItemTime, SQLColumnType.DateTime, "<");
         }
 
         /// <summary>
@@ -731,8 +713,7 @@ namespace GARNOLIA.DataBase
         private void ClearExpiredItems(TimeSpan expiredTimeSpan)
         {
             // The cutoff is computed the same way as in GetExpiredQuery.
-            var now = DateTime.Now;
-            var deleteItemTime = now - expiredTimeSpan;
+            var deleteItemTime = DateTime.Now - expiredTimeSpan;
             var queryDelete = new SQLQueryDelete(this._Parent.Config.TableAllDataName);
             // The condition list is written out as item, And, item, so only rows that are both
             // older than the cutoff and flagged IsDeleted are removed. No ListId test is added, so
@@ -793,9 +774,7 @@ namespace GARNOLIA.DataBase
             // and the parent path; a folder that is only in the deleted state reports false.
             var listValues = this.GetFolders(listData, folder);
 
-            var result = listValues.Rows.Count > 0;
-
-            return result;
+            return listValues.Rows.Count > 0;
         }
 
         /// <summary>
@@ -839,9 +818,7 @@ namespace GARNOLIA.DataBase
 
             // A single row takes the scalar insert path, so the returned value is what that insert
             // yields.
-            var id = this.AddListItems(listValues, listData);
-
-            return id;
+            return this.AddListItems(listValues, listData);
         }
 
         /// <summary>
@@ -853,8 +830,7 @@ namespace GARNOLIA.DataBase
             // Lists only direct child folders, meaning rows whose Folder equals the given path and
             // whose IsFolder is true, ordered by FolderName; ordinary items are left out.
             var getData = this.GetFolderInFolderData(folder);
-            var result = this.GetItems<T>(getData);
-            return result;
+            return this.GetItems<T>(getData);
         }
 
         /// <summary>
@@ -865,8 +841,7 @@ namespace GARNOLIA.DataBase
         public ListValues GetFoldersInFolder(ListData listData, String folder)
         {
             var getData = this.GetFolderInFolderData(folder);
-            var result = this.GetListItems(listData, getData);
-            return result;
+            return this.GetListItems(listData, getData);
         }
 
         /// <summary>
@@ -940,8 +915,7 @@ namespace GARNOLIA.DataBase
             if (listValues.Rows.Count == 0)
                 throw new Exception("Folder not fount.");
 
-            var result = listValues.Rows[0];
-            return result;
+            return listValues.Rows[0];
         }
 
         /// <summary>
@@ -953,9 +927,7 @@ namespace GARNOLIA.DataBase
             // Typed and untyped folder reads share GetFolderData, so both match by IsFolder,
             // FolderName and parent path and see only non-deleted rows.
             var getData = this.GetFolderData(folder);
-            var result = this.GetItems<T>(getData);
-
-            return result;
+            return this.GetItems<T>(getData);
         }
 
         /// <summary>
@@ -966,9 +938,7 @@ namespace GARNOLIA.DataBase
         private ListValues GetFolders(ListData listData, AllDataFolderInfo folder)
         {
             var getData = this.GetFolderData(folder);
-            var result = this.GetListItems(listData, getData);
-
-            return result;
+            return this.GetListItems(listData, getData);
         }
 
         /// <summary>
@@ -1140,8 +1110,7 @@ namespace GARNOLIA.DataBase
             // The list comes from T; lookup and error handling are the same as in the ListData
             // overload.
             var list = this._Parent.Lists.GetList<T>();
-            var result = this.GetDeletedFolder(list, folder);
-            return result;
+            return this.GetDeletedFolder(list, folder);
         }
 
         /// <summary>
@@ -1160,8 +1129,7 @@ namespace GARNOLIA.DataBase
             if (deletedListItemsData.DeletedItems.Rows.Count == 0)
                 throw new Exception("Folder not fount.");
 
-            var result = deletedListItemsData.DeletedItems.Rows[deletedListItemsData.DeletedItems.Rows.Count - 1];
-            return result;
+            return deletedListItemsData.DeletedItems.Rows[deletedListItemsData.DeletedItems.Rows.Count - 1];
         }
 
         /// <summary>
@@ -1173,8 +1141,7 @@ namespace GARNOLIA.DataBase
             // Returns the deleted direct child folders of a path, using the same child-folder
             // conditions as GetFoldersInFolder but against the deleted state.
             var getData = this.GetFolderInFolderData(folder);
-            var result = this.GetDeletedItems<T>(getData);
-            return result;
+            return this.GetDeletedItems<T>(getData);
         }
 
         /// <summary>
@@ -1185,8 +1152,7 @@ namespace GARNOLIA.DataBase
         public DeletedListItemsData GetDeletedFolders(ListData listData, String folder)
         {
             var getData = this.GetFolderInFolderData(folder);
-            var result = this.GetDeletedItems(listData, getData);
-            return result;
+            return this.GetDeletedItems(listData, getData);
         }
 
         /// <summary>
