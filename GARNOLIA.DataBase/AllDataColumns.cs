@@ -64,8 +64,7 @@ namespace GARNOLIA.DataBase
             if (newColumn.Type == SQLColumnType.DateTime) { startColumnName = columnDatetimeName; columnsCount = columnDatetimeCount; }
 
             int columnIndex = GetNewColumnIndex(allColumns, newColumn, startColumnName, columnsCount);
-            string columnName = string.Format("{0}_{1}", startColumnName, columnIndex);
-            return columnName;
+            return string.Format("{0}_{1}", startColumnName, columnIndex);
         }
 
         private static int GetNewColumnIndex(List<ListColumnBase> allColumns, ListColumnBase newColumn, string startColumnName, int columnsCount)
@@ -106,8 +105,7 @@ namespace GARNOLIA.DataBase
         public static bool IsSystemColumn(string columnName)
         {
             var systemColumns = GetSystemColumns();
-            bool b = systemColumns.Contains(columnName);
-            return b;
+            return systemColumns.Contains(columnName);
         }
 
         internal static string[] GetInsertSystemColumns()
@@ -143,8 +141,7 @@ namespace GARNOLIA.DataBase
                 .Select(x => x.Type);
             if (columns.Count() > 0)
             {
-                var type = columns.First();
-                return type;
+                return columns.First();
             }
             return SQLColumnType.String;
         }

@@ -36,8 +36,7 @@ namespace GARNOLIA.DataBase
 
         private static string GetEncodeValue(string value)
         {
-            value = HttpUtility.HtmlEncode(value);
-            return value;
+            return HttpUtility.HtmlEncode(value);
         }
     }
 }

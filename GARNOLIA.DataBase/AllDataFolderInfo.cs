@@ -31,8 +31,7 @@ namespace GARNOLIA.DataBase
         {
             if (!string.IsNullOrEmpty(folder))
             {
-                string fullFolder = string.Format("{0}/{1}", folder.TrimStart('/'), folderName);
-                return fullFolder;
+                return string.Format("{0}/{1}", folder.TrimStart('/'), folderName);
             }
             return folderName;
         }
@@ -61,8 +60,7 @@ namespace GARNOLIA.DataBase
                     break;
                 }            
             }
-            string result = folder.Substring(0, slashIndex);
-            return result;
+            return folder.Substring(0, slashIndex);
         }
 
         public static string GetFolderName(string folder)
@@ -89,8 +87,7 @@ namespace GARNOLIA.DataBase
                     break;
                 }
             }
-            string result = folder.Substring(slashIndex + 1);
-            return result;
+            return folder.Substring(slashIndex + 1);
         }
     }
 }

@@ -44,9 +44,7 @@ namespace GARNOLIA.DataBase
 
                 
 
-                string queryInsert = AllDataParser.CheckColumns(insert.ToSQL(), list.GetColumnsData());
-
-                queryResult += queryInsert;
+                queryResult += AllDataParser.CheckColumns(insert.ToSQL(), list.GetColumnsData());
 
                 if (!isMultiSQLQuery)
                 {
@@ -69,9 +67,7 @@ namespace GARNOLIA.DataBase
 
             string sqlString = query.ToSQL();
 
-            sqlString = AllDataParser.CheckColumns(sqlString, listData.GetColumnsData());
-
-            return sqlString;
+            return AllDataParser.CheckColumns(sqlString, listData.GetColumnsData());
         }
 
         internal static string GetSQLQueryGetItems<T>(SQLinq.SQLinqResult querySQLinq, ListData list, 
@@ -94,9 +90,7 @@ namespace GARNOLIA.DataBase
 
             CheckSQLQuerySelectItems(query, list, itemsState);
 
-            string sqlString = AllDataParser.CheckColumns(query.ToSQL(), list.GetColumnsData());
-
-            return sqlString;
+            return AllDataParser.CheckColumns(query.ToSQL(), list.GetColumnsData());
         }
 
         private static void CheckSQLQuerySelectItems(SQLQuerySelect sqlQuery, ListData listData, ItemsState itemsState)
@@ -147,9 +141,7 @@ namespace GARNOLIA.DataBase
                 query.AddQueryWhereConditionAnd(new SQLQueryWhereItem(
                     AllDataColumns.COLUMN_ID, id, SQLColumnType.Int));
 
-                string queryUpdate = AllDataParser.CheckColumns(query.ToSQL(), list.GetColumnsData());
-
-                queryResult += queryUpdate;
+                queryResult += AllDataParser.CheckColumns(query.ToSQL(), list.GetColumnsData());
             }
 
             return queryResult;
@@ -207,9 +199,8 @@ namespace GARNOLIA.DataBase
                 query.Values.Add(new SQLQueryUpdateValue(
                     AllDataColumns.COLUMN_MODIFY_DATE, DateTime.Now, SQLColumnType.DateTime));
 
-                var item = new SQLQueryWhereItem(
-                    AllDataColumns.COLUMN_ID, id, SQLColumnType.Int);
-                query.AddQueryWhereConditionAnd(item);
+                query.AddQueryWhereConditionAnd(new SQLQueryWhereItem(
+                    AllDataColumns.COLUMN_ID, id, SQLColumnType.Int));
 
                 queryResult += query;
             }

@@ -23,8 +23,7 @@ namespace GARNOLIA.DataBase.ListsValues
 
         public bool ContainsColumn(string columnName)
         {
-            bool b = Items.Where(x => x.Name == columnName).Count() > 0;
-            return b;
+            return Items.Where(x => x.Name == columnName).Count() > 0;
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace GARNOLIA.DataBase.ListsValues
             var cols = Items.Where(x => x.Name == columnName);
             if (cols.Count() > 0)
             {
-                var col = cols.First();
-                return col;
+                return cols.First();
             }
             throw new Exception("Column not found.");
         }
@@ -66,8 +64,7 @@ namespace GARNOLIA.DataBase.ListsValues
             {
                 AddColumn(columnName);
             }
-            var column = GetColumn(columnName);
-            return column;
+            return GetColumn(columnName);
         }
 
         private void AddColumnValuesToAllRows(ListColumn column)

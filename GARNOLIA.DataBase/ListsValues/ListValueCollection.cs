@@ -26,8 +26,7 @@ namespace GARNOLIA.DataBase.ListsValues
 		{
 			get
 			{
-				ListValue res = CheckAndGetListValue(column);
-				return res;
+				return CheckAndGetListValue(column);
 			}
 			set
 			{
@@ -40,8 +39,7 @@ namespace GARNOLIA.DataBase.ListsValues
 		{
 			get
 			{
-				ListValue res = CheckAndGetListValue(columnName);
-				return res;
+				return CheckAndGetListValue(columnName);
 			}
 			set
 			{
@@ -58,9 +56,7 @@ namespace GARNOLIA.DataBase.ListsValues
 
 		public bool ContainsValue(ListColumn column)
 		{
-			IEnumerable<ListValue> values = Values.Where(x => x.Column.Equals(column));
-			bool res = values.Count() > 0;
-			return res;
+			return Values.Where(x => x.Column.Equals(column)).Count() > 0;
 		}
 
 		public void Remove(string columnName)
@@ -78,22 +74,18 @@ namespace GARNOLIA.DataBase.ListsValues
 		private ListValue GetListValue(string columnName)
 		{
 			ListColumn column = new ListColumn(columnName);
-			ListValue res = GetListValue(column);
-			return res;
+			return GetListValue(column);
 		}
 
 		private ListValue GetListValue(ListColumn column)
 		{
-			IEnumerable<ListValue> values = Values.Where(x => x.Column.Equals(column));
-			ListValue res = values.First();
-			return res;
+			return Values.Where(x => x.Column.Equals(column)).First();
 		}
 
 		private ListValue CheckAndGetListValue(string columnName)
 		{
 			ListColumn column = Parent.Columns.CheckAndGetColumn(columnName);
-			ListValue res = CheckAndGetListValue(column);
-			return res;
+			return CheckAndGetListValue(column);
 		}
 
 		private ListValue CheckAndGetListValue(ListColumn column)

@@ -68,9 +68,7 @@ namespace GARNOLIA.DataBase.ListsValues
 
 		public static ListValueCollection GetRow()
 		{
-			ListValues lv = new ListValues();
-			ListValueCollection row = lv.AddNewRow();
-			return row;
+			return new ListValues().AddNewRow();
 		}
 	}
 }
